@@ -1,0 +1,41 @@
+using System.Net;
+using System.Net.Mail;
+using System.Windows.Forms;
+using System;
+
+namespace Siphon_Spirit {
+#if WINDOWS || XBOX
+    static class Program {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main(string[] args) {
+            try {
+                using (Game1 game = new Game1()) {
+                    game.Run();
+                }
+            }
+            catch (Exception e) {
+                string version = "Version 1.06";
+                string status = "Alpha";
+                #if DEMO
+                                status += " Demo";
+                #endif
+
+                MailAddress from = new MailAddress("crashmanager@studio.example");
+                MailAddress to = new MailAddress("crash.reports@studio.example");
+                string subject = "Siphon Spirit Crash Log " + version + " " + status;
+                SmtpClient client = new SmtpClient("smtp.gmail.com", 587);
+                client.EnableSsl = true;
+                client.DeliveryMethod = SmtpDeliveryMethod.Network;
+                client.UseDefaultCredentials = false;
+                client.Credentials = new NetworkCredential(from.Address, "CRASH_MAIL_PASSWORD");
+                using (MailMessage message = new MailMessage(from, to) { Subject = subject, Body = version + "\n" + status + "\n" + e.ToString() + "\n\n" + Game1.debugger.SpecialMessage + "\n\n" + Game1.debugger.ToString() }) {
+                    client.Send(message);
+                }
+                MessageBox.Show("An error has occured.  We are sorry :(  Crash data has been sent to Northwind Studio.");
+            }
+        }
+    }
+#endif
+}
