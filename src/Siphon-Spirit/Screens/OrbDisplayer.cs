@@ -158,6 +158,24 @@ namespace Siphon_Spirit.Screens
                     shortcut = "V";
                     imageName = "Leech1";
                     break;
+                case PublicEditScreen.CreationMode.RandomVoid:
+                    name = "Random Void";
+                    details = "Absorbs your energy and never releases it.  Wanders at random.";
+                    shortcut = "L";
+                    imageName = "Leech1";
+                    break;
+                case PublicEditScreen.CreationMode.ChaserVoid:
+                    name = "Chaser Void";
+                    details = "Absorbs your energy and never releases it.  Chases Miranda.";
+                    shortcut = "C";
+                    imageName = "Leech1";
+                    break;
+                case PublicEditScreen.CreationMode.Turret:
+                    name = "Turret";
+                    details = "Fires energy blasts at Miranda.";
+                    shortcut = "T";
+                    imageName = "TurretConcentration";
+                    break;
                 case PublicEditScreen.CreationMode.Emitter:
                     name = "Life Rune";
                     details = "An ancient rune that pours out energy.";

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Siphon_Spirit.Screens;
 using Microsoft.Xna.Framework.Graphics;
-using Siphon_Spirit.Levels;
 
 namespace Siphon_Spirit
 {

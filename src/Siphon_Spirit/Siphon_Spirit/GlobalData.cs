@@ -11,6 +11,9 @@ namespace Siphon_Spirit
     {
         #region Global Data
 
+        // Columns of a LevelInfo line read through their names
+        public enum LevelIndex { ID = 0, Map = 12, MapX = 13, MapY = 14, Color = 15, PuzzleDifficulty = 18, CutsceneComplete = 19 }
+
         public const int ScreenWidth = 1024;
         public const int ScreenHeight = 768;
 

@@ -7,18 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Siphon_Spirit
 {
-    public enum OrbType
-    {
-        Player,
-        Loading,
-        Heart,
-        Selection,
-        Enemy,
-        HealingOrb,
-        FreeEnergy,
-        Turret
-    }
-
     // Data shared among orbs, specifically those linked to input and collision detection.
     public class Orb : SharedData
     {

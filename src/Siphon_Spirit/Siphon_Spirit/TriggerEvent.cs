@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Siphon_Spirit.Screens;
-using Siphon_Spirit.Managers;
 
 namespace Siphon_Spirit
 {

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using DataStructs;
 using Siphon_Spirit.Screens;
 
 namespace Siphon_Spirit {
