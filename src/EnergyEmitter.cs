@@ -68,7 +68,7 @@ namespace Siphon_Spirit
         /// </summary>
         public bool ReadyToEmit()
         {
-            if (releases == 0 || Killed || Screens.ScreenManager.CurrentScreenType == Screens.ScreenManager.ScreenType.Gameplay)
+            if (releases == 0 || Killed || Screens.ScreenManager.CurrentScreenType != Screens.ScreenManager.ScreenType.Gameplay)
                 return false;
 
             if (time >= timeToRelease) // assumes timeToRelease greater than elapsedTime / update speed

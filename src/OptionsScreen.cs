@@ -252,9 +252,11 @@ namespace Siphon_Spirit.Screens
             // undo my test button clicks
             Audio.sfxVolume = startingSoundVol;
             Audio.musicVolume = startingMusicVol;
+            Audio.SetVolume(Audio.musicVolume);
 
             // undo brightness test
             Game1.Instance.brightness = startingBrightness;
+            Game1.Instance.brightnessShader.Parameters["intensity"].SetValue(Game1.Instance.brightness);
 
             // redo fullscreen
             if (Game1.Instance.graphics.IsFullScreen != startingFullScreen)

@@ -13,19 +13,19 @@ a client can trust it (e.g. SSL_CERT_FILE=FILE for .NET on Linux). It prints
 "ready <host> <port>" once listening, then one line per stored message
 ("mail <file> from=<addr> to=<addr,...>"). Runs until killed.
 """
-import argparse, base64, os, socketserver, ssl, subprocess, sys, tempfile, threading
+import argparse, base64, os, socketserver, ssl, subprocess, tempfile, threading
 
 def make_cert(cert_out):
-    tmp = tempfile.mkdtemp(prefix="smtp_stub_")
-    key, cert = os.path.join(tmp, "key.pem"), os.path.join(tmp, "cert.pem")
-    subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "1",
-                    "-subj", "/CN=localhost", "-addext", "subjectAltName=DNS:localhost,IP:127.0.0.1",
-                    "-keyout", key, "-out", cert], check=True, capture_output=True)
-    if cert_out:
-        with open(cert, "rb") as src, open(cert_out, "wb") as dst:
-            dst.write(src.read())
     ctx = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
-    ctx.load_cert_chain(cert, key)
+    with tempfile.TemporaryDirectory(prefix="smtp_stub_") as tmp:
+        key, cert = os.path.join(tmp, "key.pem"), os.path.join(tmp, "cert.pem")
+        subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "1",
+                        "-subj", "/CN=localhost", "-addext", "subjectAltName=DNS:localhost,IP:127.0.0.1",
+                        "-keyout", key, "-out", cert], check=True, capture_output=True)
+        if cert_out:
+            with open(cert, "rb") as src, open(cert_out, "wb") as dst:
+                dst.write(src.read())
+        ctx.load_cert_chain(cert, key)
     return ctx
 
 def b64(text):

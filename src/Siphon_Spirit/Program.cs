@@ -25,7 +25,7 @@ namespace Siphon_Spirit {
                 MailAddress from = new MailAddress("crashmanager@studio.example");
                 MailAddress to = new MailAddress("crash.reports@studio.example");
                 string subject = "Siphon Spirit Crash Log " + version + " " + status;
-                SmtpClient client = new SmtpClient("smtp.gmail.com", 587);
+                SmtpClient client = new SmtpClient(Environment.GetEnvironmentVariable("SIPHON_SMTP_HOST") ?? "smtp.gmail.com", 587);  // setting: the mail server host
                 client.EnableSsl = true;
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
                 client.UseDefaultCredentials = false;

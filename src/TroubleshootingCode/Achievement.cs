@@ -20,7 +20,15 @@ namespace Siphon_Spirit
 
         public void GetAchievement( achieves newAchieve )
         {
-            
+            if (SaveController.HasAchievement(newAchieve))
+            {
+                return;
+            }
+            SaveController.AddAchievement(newAchieve);
+            currAchieve = newAchieve;
+            drawPosition = new Vector2(512, 800);
+            timer = 0;
+            active = true;
         }
 
         public void Update(int milliseconds)

@@ -312,6 +312,17 @@ namespace Siphon_Spirit.Screens
                     Osc_AddOsc();
                 }
             }
+            if (Controls.InputConfirm() && osc_SaveVisisble == true)
+            {
+                if (Controls.MouseWithin(oscBtnSavPos, TextureManager.Texture("Editor/buttonSave").rectangle))
+                {
+                    Osc_SaveOsc();
+                }
+                else if (Controls.MouseWithin(oscBtnDelPos, TextureManager.Texture("Editor/buttonDelete").rectangle))
+                {
+                    Osc_DeleteOsc();
+                }
+            }
         }
         public void UpdateArt(GameTime gameTime)
         {

@@ -21,6 +21,7 @@ namespace Siphon_Spirit.Screens
 
             GlobalData.percentFinishedLoading = 100;
             GlobalData.testMode = false;
+            GlobalData.gameplayActive = false;
             MyMusicName = "Menu_Main";
             base.Initialize();
         }
@@ -57,6 +58,7 @@ namespace Siphon_Spirit.Screens
               else if (Controls.MouseWithin(450, 670, 550, 725))
                 { ScreenManager.ChangeScreen(ScreenManager.ScreenType.Credits); Audio.sfxSoundBank.GetCue("Menu_Select").Play(); }
             }
+            if (Controls.KeyPressed(Keys.E)) { ScreenManager.ChangeScreen(ScreenManager.ScreenType.PublicEdit); }
 
             base.Update(gameTime);
         }

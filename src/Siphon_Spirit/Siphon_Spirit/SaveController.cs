@@ -254,7 +254,7 @@ namespace Siphon_Spirit
         }
         private static string SaveLoc(string name, string suffix)
         {
-            string saveLocation = BaseLocation() + "Saves\\";
+            string saveLocation = BaseLocation() + "Saves" + Path.DirectorySeparatorChar;
             if (!System.IO.Directory.Exists(saveLocation))
             {
                 System.IO.Directory.CreateDirectory(saveLocation);
@@ -263,11 +263,11 @@ namespace Siphon_Spirit
         }
         private static string BaseLocation()
         {
-            return (Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\Siphon Spirit\\");
+            return (Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), "Siphon Spirit") + Path.DirectorySeparatorChar);
         }
         public static string ScreenshotLocation()
         {
-            string location = BaseLocation() + "Screenshots\\";
+            string location = BaseLocation() + "Screenshots" + Path.DirectorySeparatorChar;
             if (!System.IO.Directory.Exists(location))
             {
                 System.IO.Directory.CreateDirectory(location);

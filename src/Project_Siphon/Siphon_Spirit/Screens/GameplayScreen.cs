@@ -130,9 +130,12 @@ namespace Siphon_Spirit.Screens
                 {
                     if (cutsceneClose.Equals("fhgwagads"))
                     {
-                        ScreenManager.ChangeScreen(ScreenManager.ScreenType.Win);
-                        Audio.StopMusic();
-                        CalculateScore();
+                        if (!ScreenManager.ChangingScreens)
+                        {
+                            ScreenManager.ChangeScreen(ScreenManager.ScreenType.Win);
+                            Audio.StopMusic();
+                            CalculateScore();
+                        }
                     }
                     else
                     {
@@ -2293,7 +2296,7 @@ namespace Siphon_Spirit.Screens
                 }
                 Audio.SetDynamicSounds();
             }
-            if (cutscene == null)
+            if (cutscene == null && !ScreenManager.ChangingScreens)
             {
                 ScreenManager.ChangeScreen(ScreenManager.ScreenType.Win);
                 CalculateScore();
@@ -2529,6 +2532,7 @@ namespace Siphon_Spirit.Screens
                 }
             }
             #endregion
+            Game1.Instance.Achievements.GetAchievement(Achievement.achieves.BeatALevel);
             SaveController.SaveFile();
             #endregion
         }

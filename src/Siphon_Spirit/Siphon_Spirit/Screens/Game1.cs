@@ -31,7 +31,7 @@ namespace Siphon_Spirit
     {
         private string currFrameRate = "";
         public float brightness = 1f;
-        private Achievement Achievements = new Achievement();
+        public Achievement Achievements = new Achievement();
 
         private const float targetAspectRatio = 1.3333333333333333333333333333333333333333333333333333333333333333f;
 
@@ -184,6 +184,7 @@ namespace Siphon_Spirit
             if (!this.IsActive)
                 GlobalData.paused = true;
             screenManager.Update(gameTime);
+            Achievements.Update(gameTime.ElapsedGameTime.Milliseconds);
 
             if (Controls.ToggleWindowed())
             {
@@ -254,6 +255,7 @@ namespace Siphon_Spirit
             GraphicsDevice.Clear(Color.Black);
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             screenManager.Draw(spriteBatch);
+            Achievements.Draw(spriteBatch);
             if (screenshotTimer != -1)
                 GlobalData.DrawCenteredTextSmall(screenshotMessage, new Vector2(512f, 753f));
             spriteBatch.End();
@@ -593,6 +595,38 @@ namespace Siphon_Spirit
             ImagesToLoad.Add("Leech1");
             ImagesToLoad.Add("Leech2");
             ImagesToLoad.Add("Leech3");
+
+            // OTHER ORBS, SPELLS AND SHIELDS
+            ImagesToLoad.Add("HealingConcentration");
+            ImagesToLoad.Add("TurretConcentration");
+            ImagesToLoad.Add("EmitterRune");
+            ImagesToLoad.Add("EmitterAura");
+            ImagesToLoad.Add("EmitterRuneBroken");
+            ImagesToLoad.Add("Bomb");
+            ImagesToLoad.Add("Shield");
+            ImagesToLoad.Add("ShieldAbsorb");
+            ImagesToLoad.Add("SummonSpirit");
+            ImagesToLoad.Add("ShieldMirror");
+            ImagesToLoad.Add("LeechDestroy");
+            ImagesToLoad.Add("TimeStop");
+            ImagesToLoad.Add("Conversion");
+            ImagesToLoad.Add("ShieldBorder");
+            ImagesToLoad.Add("AbsorbBorder");
+            ImagesToLoad.Add("MirrorBorder");
+            ImagesToLoad.Add("ShieldCastBackground");
+            ImagesToLoad.Add("ShieldCast");
+            ImagesToLoad.Add("ShieldAbsorbBackground");
+            ImagesToLoad.Add("ShieldAbsorbCast");
+            ImagesToLoad.Add("SummonSpiritBackground");
+            ImagesToLoad.Add("SummonSpiritCast");
+            ImagesToLoad.Add("ShieldMirrorBackground");
+            ImagesToLoad.Add("ShieldMirrorCast");
+            ImagesToLoad.Add("LeechDestroyBackground");
+            ImagesToLoad.Add("LeechDestroyCast");
+            ImagesToLoad.Add("TimeStopBackground");
+            ImagesToLoad.Add("TimeStopCast");
+            ImagesToLoad.Add("ConversionBackground");
+            ImagesToLoad.Add("ConversionCast");
             #endregion
             #region Cutscene Stuff
             // CREDITS

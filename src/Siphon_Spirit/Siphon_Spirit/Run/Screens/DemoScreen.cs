@@ -44,7 +44,7 @@ namespace Siphon_Spirit.Screens
 						Game1.Instance.SetFullScreen(true);
 						Game1.Instance.graphics.ApplyChanges();
 					}
-					Process.Start("http://www.gamestudio.example/siphonspirit/download.php");
+					Process.Start(new ProcessStartInfo("http://www.gamestudio.example/siphonspirit/download.php") { UseShellExecute = true });
 					Game1.Instance.Exit();
 				}
 
@@ -68,7 +68,7 @@ namespace Siphon_Spirit.Screens
 						Game1.Instance.SetFullScreen(true);
 						Game1.Instance.graphics.ApplyChanges();
 					}
-					Process.Start("http://www.gamestudio.example/siphonspirit");
+					Process.Start(new ProcessStartInfo("http://www.gamestudio.example/siphonspirit") { UseShellExecute = true });
 					Game1.Instance.Exit();
 				}
 				websiteHighlighted = true;

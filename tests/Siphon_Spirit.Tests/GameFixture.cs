@@ -1,0 +1,97 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Siphon_Spirit;
+using Siphon_Spirit.Screens;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Siphon_Spirit.Tests
+{
+    // Runs the game once, windowed, under the X display the tests run in, with its saves in a
+    // temporary home; tests play it through xdotool as a player does.
+    public class GameFixture : IDisposable
+    {
+        public static string Home = Path.Combine(Path.GetTempPath(), "siphon-tests-" + Environment.ProcessId);
+        public static string Saves = Path.Combine(Home, "Documents", "Siphon Spirit", "Saves");
+        private Thread thread;
+        private static string window;
+
+        public GameFixture()
+        {
+            Environment.SetEnvironmentVariable("HOME", Home);
+            Directory.CreateDirectory(Saves);
+            File.WriteAllLines(Path.Combine(Saves, "Options.sav"), new[] { "1", "1", "False", "1", "False" });
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            thread = new Thread(() => { using (Game1 game = new Game1()) { game.Run(); } });
+            thread.IsBackground = true;
+            thread.Start();
+            WaitFor(() => ScreenManager.CurrentScreenType == ScreenManager.ScreenType.Intro && !ScreenManager.ChangingScreens, 60);
+            window = Xdo("search", "--name", "Siphon Spirit").Split('\n')[0];
+            Xdo("windowfocus", window);
+            WaitFor(() => Game1.Instance.IsActive);
+        }
+
+        public void Dispose()
+        {
+            if (thread.IsAlive)
+            {
+                Game1.Instance.Exit();
+                thread.Join(5000);
+            }
+        }
+
+        public static string Xdo(params string[] args)
+        {
+            Process p = Process.Start(new ProcessStartInfo("xdotool", args) { RedirectStandardOutput = true });
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output.Trim();
+        }
+
+        public static void WaitFor(Func<bool> condition, int seconds = 15)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out");
+                Thread.Sleep(20);
+            }
+        }
+
+        public static void Move(int x, int y)
+        {
+            Xdo("mousemove", "--window", window, x.ToString(), y.ToString());
+            Thread.Sleep(100);
+        }
+
+        public static void Click(int x, int y)
+        {
+            Move(x, y);
+            Xdo("mousedown", "1");
+            Thread.Sleep(100);
+            Xdo("mouseup", "1");
+            Thread.Sleep(100);
+        }
+
+        public static void Key(string key)
+        {
+            Xdo("keydown", key);
+            Thread.Sleep(100);
+            Xdo("keyup", key);
+            Thread.Sleep(100);
+        }
+
+        // Waits until the given screen shows and takes input
+        public static void WaitScreen(ScreenManager.ScreenType type)
+        {
+            WaitFor(() => ScreenManager.CurrentScreenType == type && !ScreenManager.ChangingScreens);
+            Thread.Sleep(200);
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture> { }
+}
