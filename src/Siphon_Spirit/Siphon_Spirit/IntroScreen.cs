@@ -23,6 +23,8 @@ namespace Siphon_Spirit.Screens
             GlobalData.testMode = false;
             GlobalData.gameplayActive = false;
             MyMusicName = "Menu_Main";
+            // the title art comes with the start-up textures: wait for them behind the loading screen
+            while (Game1.Instance.loadingTextures) { System.Threading.Thread.Sleep(10); }
             base.Initialize();
         }
 

@@ -155,6 +155,7 @@ namespace Siphon_Spirit
             // Load in the rest of the textures in a new thread
             Thread LoadingThread = new Thread(new ThreadStart(LoadGlobalData));
             LoadingThread.IsBackground = true;
+            loadingTextures = true;
             LoadingThread.Start();
         }
         
@@ -684,6 +685,7 @@ namespace Siphon_Spirit
                 i2++;
                 GlobalData.percentFinishedLoading = i2 * 100 / total;
             }
+            loadingTextures = false;
         }
 
     }
