@@ -191,6 +191,7 @@ namespace Siphon_Spirit.Screens
             foreach (Orb htm in orbs.Values)
             {
                 htm.Update(gameTime);
+                htm.ReadyToShoot(); // restarts the blast warning as in play
             }
             foreach (Leech l in leeches.Values)
             {
@@ -430,6 +431,7 @@ namespace Siphon_Spirit.Screens
                     break;
                 }
             }
+            Osc_UpdateValues();
         }
         #endregion Oscillation Tab
 
@@ -546,6 +548,7 @@ namespace Siphon_Spirit.Screens
                     break;
                 case EditMode.gameplay:
                     controlBar.DefaultSize = createSize;
+                    controlBar.SetCreationMode(creationMode, "");
                     break;
             }
         }
@@ -614,7 +617,7 @@ namespace Siphon_Spirit.Screens
                     Orb tmp1 = new Orb(Controls.currentMousePosition, OrbType.Heart, createSize);
                         SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
                         tmp1.revealStageRemove = 1000;
-                        tmp1.TimeToShoot = 3;
+                        tmp1.TimeToShoot = 3000;
                         tmp1.blastSpeed = 10;
                         revealStarts.Add(index, currReveal);
                         orbs.Add(index++, tmp1);
@@ -639,7 +642,7 @@ namespace Siphon_Spirit.Screens
                     Orb tmp9 = new Orb(Controls.currentMousePosition, OrbType.Turret, createSize);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
                     tmp9.revealStageRemove = 1000;
-                    tmp9.TimeToShoot = 3;
+                    tmp9.TimeToShoot = 3000;
                     tmp9.blastSpeed = 8;
                     revealStarts.Add(index, currReveal);
                     orbs.Add(index++, tmp9);
@@ -822,6 +825,14 @@ namespace Siphon_Spirit.Screens
             foreach (Spell sp in spells.Values)
             {
                 sp.Draw(sb);
+            }
+            foreach (Bomb b in bombs.Values)
+            {
+                b.Draw(sb);
+            }
+            foreach (EnergyEmitter em in emitters.Values)
+            {
+                em.Draw(sb);
             }
             controlBar.Draw(sb);
         }
