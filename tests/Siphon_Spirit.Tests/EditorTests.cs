@@ -1,0 +1,203 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Siphon_Spirit.Screens;
+using Xunit;
+using static Siphon_Spirit.Tests.GameFixture;
+using CreationMode = Siphon_Spirit.Screens.PublicEditScreen.CreationMode;
+
+namespace Siphon_Spirit.Tests
+{
+    // The level editor's jobs, played from the title with the mouse and keys; what they made is
+    // read from the editor screen itself.
+    [Collection("Game")]
+    public class EditorTests
+    {
+        public EditorTests(GameFixture game) { }
+
+        [Fact]
+        public void EOnTheTitleOpensTheEditorAndEscGoesBack()
+        {
+            WaitScreen(ScreenManager.ScreenType.Intro);
+            Press(Keys.E);
+            WaitScreen(ScreenManager.ScreenType.PublicEdit);
+            Assert.Equal("gameplay", Mode());
+            Press(Keys.Escape);
+            WaitScreen(ScreenManager.ScreenType.Intro);
+        }
+
+        [Fact]
+        public void ALetterKeyAndAClickPlaceThatObjectAtTheCursorWithTheDefaultSize()
+        {
+            InEditor(() =>
+            {
+                Press(Keys.O);
+                Tap(300, 200);
+                WaitFor(() => Field<Dictionary<int, Orb>>("orbs").Count == 1);
+                Orb orb = Field<Dictionary<int, Orb>>("orbs")[0];
+                Assert.Equal((OrbType.Enemy, new Vector2(300, 200), 25), (orb.type, orb.center, orb.Particles));
+                Assert.Equal(CreationMode.EnemyOrb, BarMode());
+            });
+        }
+
+        [Fact]
+        public void TabGoesToTheLastTabAndBack()
+        {
+            InEditor(() =>
+            {
+                OpenMovementTab();
+                Press(Keys.Tab);
+                WaitFor(() => Mode() == "gameplay");
+                Press(Keys.Tab);
+                WaitFor(() => Mode() == "oscillation");
+            });
+        }
+
+        [Fact]
+        public void OrbsTabDescribesTheHoveredTypeAClickPicksItAndTheBoxSetsTheSize()
+        {
+            InEditor(() =>
+            {
+                Press(Keys.Tab);
+                WaitFor(() => Mode() == "orbselect");
+                Hover(437, 150);                                          // the Heart tile
+                WaitFor(() => Field<string>("detailsString").StartsWith("The core of a demon's power."));
+                Tap(437, 150);
+                WaitFor(() => Field<CreationMode>("creationMode") == CreationMode.Heart);
+                Tap(860, 562);                                            // the Default Size box
+                Press(Keys.Back, Keys.Back, Keys.D4, Keys.D0);
+                Press(Keys.Tab);
+                WaitFor(() => Mode() == "gameplay");
+                Assert.Equal(40, Field<int>("createSize"));
+                Assert.Equal((40, CreationMode.Heart), (Field<ControlBar>("controlBar").DefaultSize, BarMode()));
+            });
+        }
+
+        [Fact]
+        public void MovementTabPreviewMovesLiveAndAddListsTheName()
+        {
+            InEditor(() =>
+            {
+                OpenMovementTab();
+                Orb preview = Field<Orb>("oscOrb");
+                Vector2 still = preview.center;
+                Tap(320, 372); Press(Keys.L, Keys.O, Keys.O, Keys.P);     // name
+                Tap(320, 412); Press(Keys.D2);                            // speed X
+                Tap(320, 452); Press(Keys.D2, Keys.D0, Keys.D0);          // size X
+                WaitFor(() => preview.center != still);
+                Tap(350, 612);                                            // Add
+                WaitFor(() => Field<List<string>>("oscNames").Contains("loop"));
+                LD_Osc osc = Assert.Single(Oscs());
+                Assert.Equal(("loop", 2f, 200), (osc.name, osc.speedX, osc.sizeX));
+            });
+        }
+
+        [Fact]
+        public void SaveUpdatesAListedMovementAndDeleteRemovesIt()
+        {
+            InEditor(() =>
+            {
+                OpenMovementTab();
+                Tap(320, 372); Press(Keys.W, Keys.A, Keys.V, Keys.E);     // name
+                Tap(350, 612);                                            // Add
+                WaitFor(() => Field<bool>("osc_SaveVisisble"));
+                Tap(320, 412); Press(Keys.D5);                            // speed X
+                Tap(350, 612);                                            // Save
+                WaitFor(() => Oscs().Count == 1 && Oscs()[0].speedX == 5);
+                Tap(350, 642);                                            // Delete
+                WaitFor(() => Oscs().Count == 0);
+                Assert.Empty(Field<List<string>>("oscNames"));
+                Assert.True(Field<bool>("osc_AddVisible"));
+            });
+        }
+
+        // Opens the editor from the title, plays body, and goes back to the title from the canvas
+        private static void InEditor(Action body)
+        {
+            WaitScreen(ScreenManager.ScreenType.Intro);
+            Press(Keys.E);
+            WaitScreen(ScreenManager.ScreenType.PublicEdit);
+            try
+            {
+                body();
+            }
+            finally
+            {
+                if (Mode() != "gameplay")
+                {
+                    Press(Keys.Tab);
+                }
+                Press(Keys.Escape);
+                WaitScreen(ScreenManager.ScreenType.Intro);
+            }
+        }
+
+        private static void OpenMovementTab()
+        {
+            Press(Keys.Tab);
+            WaitFor(() => Mode() == "orbselect");
+            Tap(460, 60);
+            WaitFor(() => Mode() == "oscillation");
+        }
+
+        // Keys and clicks held until the game has seen them down and up, so none is lost on a busy machine
+        private static void Press(params Keys[] keys)
+        {
+            foreach (Keys key in keys)
+            {
+                string name = key == Keys.Back ? "BackSpace" : key >= Keys.D0 && key <= Keys.D9 ? ((int)(key - Keys.D0)).ToString()
+                    : key >= Keys.A && key <= Keys.Z ? key.ToString().ToLower() : key.ToString();
+                Xdo("keydown", name);
+                WaitFor(() => Controls.KeyDown(key));
+                Xdo("keyup", name);
+                WaitFor(() => !Controls.KeyDown(key));
+            }
+        }
+
+        private static void Tap(int x, int y)
+        {
+            Move(x, y);
+            Xdo("mousedown", "1");
+            WaitFor(() => Controls.currentMouseState.LeftButton == ButtonState.Pressed);
+            Xdo("mouseup", "1");
+            WaitFor(() => Controls.currentMouseState.LeftButton == ButtonState.Released);
+        }
+
+        // SDL under Xvfb takes the pointer's place from button events only: a wheel tick shows the hover
+        private static void Hover(int x, int y)
+        {
+            Move(x, y);
+            Xdo("click", "5");
+        }
+
+        private static object Editor()
+        {
+            return ((IList)typeof(ScreenManager).GetField("currentScreen", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[0];
+        }
+
+        private static T Field<T>(string name, object owner = null)
+        {
+            owner = owner ?? Editor();
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static string Mode()
+        {
+            return Field<object>("myEditMode").ToString();
+        }
+
+        private static CreationMode BarMode()
+        {
+            object displayer = Field<object>("modeDisplayer", Field<ControlBar>("controlBar"));
+            return (CreationMode)displayer.GetType().GetProperty("MyMode").GetValue(displayer);
+        }
+
+        private static List<LD_Osc> Oscs()
+        {
+            return Field<LevelData>("levelData").myLD_Oscs;
+        }
+    }
+}
