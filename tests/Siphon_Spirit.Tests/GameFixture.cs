@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Siphon_Spirit;
+using Microsoft.Xna.Framework.Input;
 using Siphon_Spirit.Screens;
 using Xunit;
 
@@ -67,21 +68,22 @@ namespace Siphon_Spirit.Tests
             Thread.Sleep(100);
         }
 
+        // Presses are held until the game has seen them down and up, so none is lost on a busy machine
         public static void Click(int x, int y)
         {
             Move(x, y);
             Xdo("mousedown", "1");
-            Thread.Sleep(100);
+            WaitFor(() => Controls.currentMouseState.LeftButton == ButtonState.Pressed);
             Xdo("mouseup", "1");
-            Thread.Sleep(100);
+            WaitFor(() => Controls.currentMouseState.LeftButton == ButtonState.Released);
         }
 
         public static void Key(string key)
         {
             Xdo("keydown", key);
-            Thread.Sleep(100);
+            WaitFor(() => Controls.GetDownKeys().Length > 0);
             Xdo("keyup", key);
-            Thread.Sleep(100);
+            WaitFor(() => Controls.GetDownKeys().Length == 0);
         }
 
         // Waits until the given screen shows and takes input
