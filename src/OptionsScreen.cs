@@ -251,6 +251,7 @@ namespace Siphon_Spirit.Screens
         {
             // undo my test button clicks
             Audio.sfxVolume = startingSoundVol;
+            Audio.staticSFXCategory.SetVolume(Audio.sfxVolume);
             Audio.musicVolume = startingMusicVol;
             Audio.SetVolume(Audio.musicVolume);
 
