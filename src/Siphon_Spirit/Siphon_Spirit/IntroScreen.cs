@@ -19,12 +19,12 @@ namespace Siphon_Spirit.Screens
             selections.Add(new Orb(new Vector2(425, 640), OrbType.Selection, 0));
             selections.Add(new Orb(new Vector2(425, 695), OrbType.Selection, 0));
 
+            // the title art comes with the start-up textures: wait for them behind the loading screen
+            while (Game1.Instance.loadingTextures) { System.Threading.Thread.Sleep(10); }
             GlobalData.percentFinishedLoading = 100;
             GlobalData.testMode = false;
             GlobalData.gameplayActive = false;
             MyMusicName = "Menu_Main";
-            // the title art comes with the start-up textures: wait for them behind the loading screen
-            while (Game1.Instance.loadingTextures) { System.Threading.Thread.Sleep(10); }
             base.Initialize();
         }
 
