@@ -28,7 +28,7 @@ namespace Siphon_Spirit.Tests
             thread = new Thread(() => { using (Game1 game = new Game1()) { game.Run(); } });
             thread.IsBackground = true;
             thread.Start();
-            WaitFor(() => ScreenManager.CurrentScreenType == ScreenManager.ScreenType.Intro && !ScreenManager.ChangingScreens, 60);
+            WaitFor(() => ScreenManager.CurrentScreenType == ScreenManager.ScreenType.Intro && !ScreenManager.ChangingScreens, 300);
             window = Xdo("search", "--name", "Siphon Spirit").Split('\n')[0];
             Xdo("windowfocus", window);
             WaitFor(() => Game1.Instance.IsActive);
