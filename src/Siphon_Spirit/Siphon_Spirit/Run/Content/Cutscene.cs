@@ -498,7 +498,10 @@ namespace Siphon_Spirit
             foreach (string key in toRemove)
             {
                 if (soundEffects[key].IsStopped)
+                {
                     soundEffects.Remove(key);
+                    volumeChanges.Remove(key);  // a running volume change would look the cue up again
+                }
                 else if (!volumeChanges.ContainsKey(key))
                     volumeChanges.Add(key, new VolumeChanger(0, soundVolumes[key], 1000, key));
             }
