@@ -1,0 +1,658 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Siphon_Spirit.Screens;
+using Xunit;
+using static Siphon_Spirit.Tests.GameFixture;
+using Type = Siphon_Spirit.Screens.ScreenManager.ScreenType;
+
+namespace Siphon_Spirit.Tests
+{
+    // The level jobs, played in the shipped levels: 2 (world 1, open), 3 (after 2: cutscenes,
+    // reveal, directions, triggers) and 22 (world 2, after a freed spirit: objects, voids, spells).
+    [Collection("Game")]
+    public class GameplayTests
+    {
+        public GameplayTests(GameFixture game) { }
+
+        #region Helpers
+        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        // A field of an object, or a static one of a type
+        static T Get<T>(object o, string name)
+        {
+            System.Type t = o as System.Type ?? o.GetType();
+            return (T)t.GetField(name, All).GetValue(o is System.Type ? null : o);
+        }
+
+        // Reads game state the game thread may be changing, until a read succeeds
+        static T Read<T>(Func<T> read)
+        {
+            for (int i = 0; ; i++)
+            {
+                try { return read(); }
+                catch (Exception) when (i < 50) { Thread.Sleep(10); }
+            }
+        }
+
+        static GameplayScreen Level { get { return GameplayScreen.Instance; } }
+        static Orb Player { get { return GameplayScreen.player; } }
+        static List<Orb> Orbs(OrbType type) { return Read(() => Get<Dictionary<int, Orb>>(Level, "Enemies").Values.Where(o => o.type == type).ToList()); }
+        static List<object> Values(string dictionary) { return Read(() => Get<IDictionary>(Level, dictionary).Values.Cast<object>().ToList()); }
+        static bool Shows(string key) { return Read(() => Get<InGameDisplay>(Level, "IGD").ContainsKey(key)); }
+
+        // A direction that has started (its start trigger fired)
+        static bool Visible(string key)
+        {
+            return Read(() => new[] { "strings", "frontSprites", "backSprites" }
+                .Select(d => Get<IDictionary>(Get<InGameDisplay>(Level, "IGD"), d))
+                .Any(d => d.Contains(key) && Get<bool>(d[key], "activated")));
+        }
+
+        // Moves the mouse so the game sees it move (an absolute xdotool move alone reaches it only with a click)
+        static void Steer(int x, int y)
+        {
+            Move(x - 1, y);
+            Xdo("mousemove_relative", "--", "1", "0");
+            Thread.Sleep(50);
+        }
+
+        // True once the game leaves the screen it shows now (a fast fade can pass between two looks)
+        static Func<bool> Leaving()
+        {
+            Type from = ScreenManager.CurrentScreenType;
+            return () => ScreenManager.ChangingScreens || ScreenManager.CurrentScreenType != from;
+        }
+        static bool Popup() { return Get<Screen>(typeof(ScreenManager), "popUpScreen") != null; }
+
+        static bool Within(Func<bool> condition, int ms)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < ms) { Thread.Sleep(20); }
+            return condition();
+        }
+
+        // Clicks until the click has its effect (a click can fall between two frames of a slow game)
+        static void Press(int x, int y, Func<bool> done)
+        {
+            for (int i = 0; i < 5 && !done(); i++)
+            {
+                Click(x, y);
+                Within(done, 1500);
+            }
+            Assert.True(done(), "no effect of a click at " + x + "," + y);
+        }
+
+        static void Hit(string key, Func<bool> done)
+        {
+            for (int i = 0; i < 5 && !done(); i++)
+            {
+                Key(key);
+                Within(done, 1500);
+            }
+            Assert.True(done(), "no effect of " + key);
+        }
+
+        // The pause menu, over play or over "Click to start"
+        static void PauseMenu()
+        {
+            Hit("Escape", () => GlobalData.paused && (!Level.startingPaused || Level.startingDoublePaused));
+        }
+
+        // From the title to the map of save slot 2; a fresh slot when asked or when level 2 is not yet won
+        static void ToMap(bool fresh)
+        {
+            Title();
+            string slot = Path.Combine(Saves, "2.sav");
+            if (fresh || (File.Exists(slot) && !SaveController.GetSpecificFile(2).MapSaveData.ContainsKey(2)))
+            {
+                File.Delete(slot);
+            }
+            bool won = File.Exists(slot);
+            Press(330, 680, Leaving());
+            WaitScreen(Type.SaveFile);
+            Press(500, 390, () => SaveController.currentSave == 2);
+            Press(500, 390, Leaving());
+            WaitScreen(Type.Map);
+            if (!won && !fresh)
+            {
+                Enter(2);
+                Start();
+                Steer(512, 250);
+                WaitScreen(Type.Win);
+                Press(512, 384, Leaving());
+                WaitScreen(Type.Map);
+            }
+        }
+
+        // Clicks a level's icon on the map (world 2 through the next-world arrow)
+        static void Enter(int level)
+        {
+            string[] info = GlobalData.allLevelInfo[level].Split(',');
+            if (info[12] == "2")
+            {
+                Press(850, 50, () => Get<int>(Get<List<Screen>>(typeof(ScreenManager), "currentScreen")[0], "map") == 2);
+            }
+            Press(Convert.ToInt32(info[13]) + 20, Convert.ToInt32(info[14]) + 20, Leaving());
+            WaitScreen(Type.Gameplay);
+        }
+
+        // Skips the opening cutscene through its pause menu's Yes
+        static void SkipCutscene()
+        {
+            Cutscene scene = Level.cutscene;
+            Hit("Escape", () => Get<bool>(scene, "paused"));
+            Press(312, 300, () => Get<bool>(scene, "ending"));
+            WaitFor(() => Level.cutscene == null);
+        }
+
+        // Clicks "Click to start"
+        static void Start()
+        {
+            WaitFor(() => Level.startingPaused && Level.cutscene == null);
+            Press(512, 384, () => !GlobalData.paused);
+        }
+
+        // To the title from wherever the game is (a failed test may leave it anywhere)
+        static void Title()
+        {
+            for (int i = 0; i < 8; i++)
+            {
+                WaitFor(() => !ScreenManager.ChangingScreens, 30);
+                switch (ScreenManager.CurrentScreenType)
+                {
+                    case Type.Intro:
+                        WaitScreen(Type.Intro);
+                        return;
+                    case Type.Gameplay:
+                        if (GlobalData.levelLost) { Press(870, 480, Leaving()); }
+                        else if (Level.cutscene != null) { SkipCutscene(); }
+                        else { ToTitle(); }
+                        break;
+                    case Type.Win:
+                        Press(512, 384, Leaving());
+                        break;
+                    case Type.Options:
+                        Press(824, 675, Leaving());
+                        break;
+                    default:
+                        Hit("Escape", Leaving());
+                        break;
+                }
+            }
+        }
+
+        // Leaves a level through the pause menu's Map, then goes back to the title
+        static void ToTitle()
+        {
+            if (ScreenManager.CurrentScreenType == Type.Gameplay)
+            {
+                PauseMenu();
+                Press(500, 437, Leaving());
+                WaitScreen(Type.Map);
+            }
+            Hit("Escape", Leaving());
+            WaitScreen(Type.SaveFile);
+            Hit("Escape", Leaving());
+            WaitScreen(Type.Intro);
+        }
+        #endregion
+
+        [Fact]
+        public void EnteringALevelLoadsItAndWaitsForAClick()
+        {
+            ToMap(false);
+            Enter(2);
+            Assert.Equal(2, GlobalData.level);
+            Assert.Equal(60, Player.Particles);
+            Assert.Single(Orbs(OrbType.Heart));
+            Assert.True(Level.startingPaused && GlobalData.paused);
+            Start();
+            Assert.False(Level.startingPaused);
+            ToTitle();
+        }
+
+        [Fact]
+        public void OpeningCutsceneAdvancesOnAClickPausesOnEscAndSkips()
+        {
+            ToMap(false);
+            Enter(3);
+            Cutscene scene = Level.cutscene;
+            List<string> script = Get<List<string>>(scene, "cutsceneInput");
+            int left = script.Count;
+            Press(600, 400, () => script.Count < left);
+            Hit("Escape", () => Get<bool>(scene, "paused"));
+            Press(712, 300, () => !Get<bool>(scene, "paused"));
+            // The skip button shows for 2 s after the mouse moves
+            for (int i = 0; i < 5 && !Get<bool>(scene, "ending"); i++)
+            {
+                Steer(940, 740);
+                Steer(950, 740);
+                Click(950, 740);
+                Within(() => Get<bool>(scene, "ending"), 1000);
+            }
+            WaitFor(() => Level.cutscene == null);
+            Assert.True(Level.startingPaused);
+            Assert.Equal("Level_Song", Get<string>(typeof(Audio), "currentSongName"));
+            ToTitle();
+
+            // The pause menu's Yes skips it too
+            ToMap(false);
+            Enter(3);
+            SkipCutscene();
+            ToTitle();
+        }
+
+        [Fact]
+        public void PlayerAbsorbsSmallerOrbsAndFreeEnergyAndIsHurtByACore()
+        {
+            ToMap(false);
+            Enter(2);
+            Start();
+            Steer(300, 480);
+            WaitFor(() => !Orbs(OrbType.Enemy).Any());
+            WaitFor(() => Player.Particles == 68);
+            Orb free = Orbs(OrbType.FreeEnergy).Single();
+            WaitFor(() =>
+            {
+                Steer((int)free.center.X, (int)free.center.Y);
+                return !Orbs(OrbType.FreeEnergy).Any();
+            });
+            WaitFor(() => Player.Particles == 76);
+
+            // Onto the heart: its core costs (radius / 2) * 3 particles, then it is drained
+            Steer(512, 250);
+            WaitFor(() => Level.lostEnergy.Count > 0);
+            WaitScreen(Type.Win);
+            Assert.Equal(76 - 24 + 20, GlobalData.particleScore);
+            Press(512, 384, Leaving());
+            WaitScreen(Type.Map);
+            ToTitle();
+        }
+
+        [Fact]
+        public void WorldTwoObjectsEmitShootExplodeHealAndDrain()
+        {
+            ToMap(false);
+            Enter(22);
+            Start();
+
+            // The healing orb grows back after being drained
+            Orb healer = Orbs(OrbType.HealingOrb).Single();
+            Steer(120, 190);
+            WaitFor(() => healer.Particles <= 30);
+            Steer(512, 384);
+            Thread.Sleep(300);
+            int drained = healer.Particles;
+            WaitFor(() => healer.Particles > drained);
+
+            // The rune releases its three free energies, the turret's blasts hit, the bomb explodes
+            EnergyEmitter rune = (EnergyEmitter)Values("Emitters").Single();
+            WaitFor(() => rune.releases == 0);
+            WaitFor(() => Read(() => Get<List<Blast>>(Level, "blasts").Any()));
+            WaitFor(() => Level.lostEnergy.Count > 0);
+            WaitFor(() => Values("Bombs").Count == 0);
+
+            // A larger orb and a void drain the player
+            Orb big = Orbs(OrbType.Enemy).Single();
+            int before = big.Particles;
+            Steer(750, 380);
+            WaitFor(() => big.Particles > before);
+            Steer(512, 384);
+            Thread.Sleep(300);
+            int now = Player.Particles;
+            Steer(30, 745);
+            WaitFor(() => Player.Particles < now - 5);
+            Steer(512, 384);
+            ToTitle();
+        }
+
+        [Fact]
+        public void DirectionsAndTriggersFollowThePlay()
+        {
+            ToMap(false);
+            Enter(3);
+            SkipCutscene();
+            Start();
+            Assert.True(Visible("hint1"));
+            Assert.False(Visible("hint2"));
+            int triggers = Read(() => Get<IList>(Level, "triggers").Count);
+
+            // hint2 waits for hint1 to go (4 s); Miranda's run waits for it too
+            WaitFor(() => Visible("hint2") && !Shows("hint1"), 10);
+            WaitFor(() => Read(() => Get<IList>(Level, "triggers").Count) < triggers);
+            Assert.True(Visible("arrow"));
+
+            // Absorbing the purple orb ends hint2 (PlayerSize) and the arrow (PurpleCount) and spawns free energy
+            Steer(512, 445);
+            WaitFor(() => !Shows("hint2") && !Shows("arrow"));
+            WaitFor(() => Orbs(OrbType.FreeEnergy).Any());
+            ToTitle();
+        }
+
+        [Fact]
+        public void RevealShowsTheHeartAndWinningPlaysTheClosingCutsceneBeforeTheResults()
+        {
+            ToMap(false);
+            Enter(3);
+            SkipCutscene();
+            Start();
+            Assert.Equal(2, Values("Shadows").Count);
+            Assert.Empty(Orbs(OrbType.Heart));
+            Orb stageZero = Orbs(OrbType.Enemy).Single();
+
+            // Feeding the Reveal spell: the stage-1 heart appears, the stage-0 orb and the shadows fade out
+            Steer(420, 600);
+            WaitFor(() => Orbs(OrbType.Heart).Any());
+            Assert.Equal(1, Get<int>(Level, "revealLevel"));
+            Assert.True(Shows("hint3"));
+            WaitFor(() => !Orbs(OrbType.Enemy).Contains(stageZero) && Values("Shadows").Count == 0);
+            WaitFor(() => Orbs(OrbType.Enemy).Any(), 6);
+
+            // Draining the heart: closing cutscene, then the results
+            Steer(820, 270);
+            WaitFor(() => Level.cutscene != null);
+            Assert.Equal(Type.Gameplay, ScreenManager.CurrentScreenType);
+            WaitScreen(Type.Win);
+            Press(512, 384, Leaving());
+            WaitScreen(Type.Map);
+            Assert.True(SaveController.GetLevelHighScore(3) > 0);
+            ToTitle();
+        }
+
+        [Fact]
+        public void EachSpellTakesEffectWhenFed()
+        {
+            ToMap(false);
+            Enter(22);
+            Func<bool> effects = () => Read(() => Get<IList>(Level, "spellEffects").Count > 0);
+
+            // Feeds the spell at x on the bottom row of a restarted level
+            Action<int> feed = x =>
+            {
+                Hit("r", () => Level.startingPaused);
+                Start();
+                int spells = Values("Spells").Count;
+                Steer(x, 620);
+                WaitFor(() => Values("Spells").Count < spells);
+            };
+            feed(150);
+            Assert.True(Player.shielded && !Player.Absorbing);
+            Assert.True(effects());
+            feed(270);
+            Assert.True(Player.shielded && Player.Absorbing);
+            feed(390);
+            WaitFor(() => !Orbs(OrbType.Enemy).Any());
+            Assert.True(Orbs(OrbType.FreeEnergy).Count > 10);
+            feed(510);
+            Assert.True(Player.mirrorShielded);
+            WaitFor(() => Read(() => Get<List<Blast>>(Level, "blasts").Any(b => b.purified)));
+            feed(630);
+            Assert.True(GlobalData.LeechDestroyTimer > 0 && GlobalData.LeechScared);
+            Leech miasma = Read(() => Get<Dictionary<int, Leech>>(Level, "Leeches").Values.Single(l => Get<LeechType>(l, "type") == LeechType.Miasma));
+            Steer((int)miasma.center.X, (int)miasma.center.Y);
+            WaitFor(() => miasma.IsDying());
+            feed(750);
+            Assert.Equal(0f, GlobalData.SpeedMod);
+            Assert.True(effects());
+
+            // Conversion, silent: the large orb and the nearby void turn into free energy, with no effect shown
+            Hit("r", () => Level.startingPaused);
+            Start();
+            Steer(870, 620);
+            WaitFor(() => !Orbs(OrbType.Enemy).Any());
+            Assert.Contains(Orbs(OrbType.FreeEnergy), o => o.Particles == 150);
+            Assert.Contains(Read(() => Get<Dictionary<int, Leech>>(Level, "Leeches").Values.ToList()), l => l.IsDying());
+            Assert.False(effects());
+            ToTitle();
+        }
+
+        [Fact]
+        public void PauseMenuResumesRestartsOpensOptionsAndLeavesForTheMap()
+        {
+            ToMap(false);
+            Enter(2);
+            Start();
+            Steer(300, 480);
+            WaitFor(() => !Orbs(OrbType.Enemy).Any());
+            PauseMenu();
+            Vector2 at = Player.center;
+            Press(500, 237, () => !GlobalData.paused);
+            Thread.Sleep(300);
+            Assert.Equal(at, Player.center);
+
+            PauseMenu();
+            Press(500, 537, Popup);
+            Assert.True(GlobalData.gameplayActive);
+            Press(200, 675, () => !Popup());
+            Assert.True(GlobalData.paused);
+
+            Press(500, 337, () => Level.startingPaused);
+            Assert.Single(Orbs(OrbType.Enemy));
+            PauseMenu();
+            Press(500, 437, Leaving());
+            WaitScreen(Type.Map);
+            Assert.False(GlobalData.gameplayActive);
+            ToTitle();
+        }
+
+        [Fact]
+        public void SpaceRestartsTheLevelAtClickToStart()
+        {
+            ToMap(false);
+            Enter(2);
+            Start();
+            Steer(300, 480);
+            WaitFor(() => !Orbs(OrbType.Enemy).Any());
+            Hit("space", () => Level.startingPaused);
+            Assert.Single(Orbs(OrbType.Enemy));
+            Assert.Equal(60, Player.Particles);
+            Assert.Equal(0, Level.playtime);
+            ToTitle();
+        }
+
+        [Fact]
+        public void DefeatRetriesOrLeavesForTheMapOrTheTitle()
+        {
+            ToMap(false);
+            Enter(22);
+            // Options from the pause menu first: leaving by defeat must still let the title's Options be left
+            PauseMenu();
+            Press(500, 537, Popup);
+            Press(200, 675, () => !Popup());
+            Hit("Escape", () => !Level.startingDoublePaused);
+
+            Action lose = () =>
+            {
+                Start();
+                Steer(880, 380);
+                WaitFor(() => GlobalData.levelLost);
+            };
+            lose();
+            Press(600, 200, () => !GlobalData.levelLost);
+            lose();
+            Press(860, 390, Leaving());
+            WaitScreen(Type.Map);
+            Enter(22);
+            lose();
+            Press(870, 480, Leaving());
+            WaitScreen(Type.Intro);
+            Press(500, 640, Leaving());
+            WaitScreen(Type.Options);
+            Press(200, 675, Leaving());
+            WaitScreen(Type.Intro);
+        }
+
+        [Fact]
+        public void FirstWinShowsTheResultsUnlocksTheNextLevelsAndKeepsTheAchievement()
+        {
+            ToMap(true);
+            Enter(2);
+            Start();
+            Steer(512, 250);
+            WaitScreen(Type.Win);
+            Assert.True(GlobalData.newHighScore);
+            Assert.True(GlobalData.spiritFreed);
+            Assert.Equal("Speed_VeryFast", GlobalData.speedArt);
+            Assert.Equal((int)(GlobalData.particleScore * 1.5), GlobalData.totalScore);
+            Assert.True(Get<bool>(Game1.Instance.Achievements, "active"));
+            int score = GlobalData.totalScore;
+
+            Press(512, 384, Leaving());
+            WaitScreen(Type.Map);
+            List<MapObject> icons = Get<List<MapObject>>(Get<List<Screen>>(typeof(ScreenManager), "currentScreen")[0], "mapObjects");
+            Assert.Contains(icons, i => i.number == 2 && i.image.EndsWith("Skeleton2") && i.hasSpirit);
+            Assert.Contains(icons, i => i.number == 3 && i.unlocked && i.animating);
+            Assert.Contains(icons, i => i.number == 22 && i.unlocked);
+            SaveFile saved = SaveController.GetSpecificFile(2);
+            Assert.Equal(score, saved.LevelSaveData[2].highScore);
+            Assert.True(saved.MapSaveData.ContainsKey(2));
+            Assert.Equal(new[] { Achievement.achieves.BeatALevel }, saved.Achievements);
+
+            // A second win: no new toast; the banner only for a better score
+            WaitFor(() => !Get<bool>(Game1.Instance.Achievements, "active"), 10);
+            Enter(2);
+            Start();
+            Steer(512, 250);
+            WaitScreen(Type.Win);
+            Assert.False(Get<bool>(Game1.Instance.Achievements, "active"));
+            Assert.Equal(GlobalData.totalScore > score, GlobalData.newHighScore);
+            Press(512, 384, Leaving());
+            WaitScreen(Type.Map);
+            ToTitle();
+        }
+
+        [Fact]
+        public void VoidsMoveShootAndDieByTheirKind()
+        {
+            ToMap(false);
+            Enter(22);
+            Start();
+            GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(100));
+            Vector2 corner = new Vector2(100, 100);
+            Leech miasma = new Leech("Leech2", corner, 6, LeechType.Miasma, 0) { TimeToShoot = 100 };
+            Leech chaser = new Leech("Leech1", corner, 6, LeechType.Chaser, 5);
+            Leech shadow = new Leech("Leech1", corner, 6, LeechType.Shadow, 0) { TimeToShoot = 100 };
+            Leech quiet = new Leech("Leech3", corner, 6, LeechType.Miasma, 0);
+            float gap = Vector2.Distance(corner, Player.center);
+            foreach (Leech l in new[] { miasma, chaser, shadow, quiet })
+            {
+                for (int i = 0; i < 5; i++) { l.Update(frame); }
+            }
+            Assert.Equal(corner, miasma.center);
+            Assert.Equal(gap - 25, Vector2.Distance(chaser.center, Player.center), 1);
+            Assert.True(miasma.ReadyToShoot());
+            Assert.False(shadow.ReadyToShoot());
+            Assert.False(quiet.ReadyToShoot());
+
+            quiet.Die();
+            Assert.True(quiet.IsDying() && !quiet.IsDead());
+            for (int i = 0; i < 5; i++) { quiet.Update(frame); }
+            Assert.True(quiet.IsDead());
+            ToTitle();
+        }
+
+        #region Rules
+        // CalculateScore of a level screen with the given play, in a fresh slot 3 (run at the title)
+        static void Score(int level, int seconds, int particles)
+        {
+            GlobalData.level = level;
+            GameplayScreen.player = new Orb(Vector2.Zero, OrbType.Player, particles);
+            GameplayScreen screen = new GameplayScreen { playtime = seconds * 1000 };
+            screen.currLevelInfo = GlobalData.allLevelInfo[level].Split(',').ToList();
+            typeof(GameplayScreen).GetMethod("CalculateScore", All).Invoke(screen, null);
+        }
+
+        static void FreshSlot3()
+        {
+            Title();
+            SaveController.Initialize();
+            SaveController.currentSave = 3;
+            SaveController.CreateSaveFile();
+        }
+
+        [Fact]
+        public void ScoreMultiplierAndRankFollowTheLevelsThresholds()
+        {
+            // Level 2: x1.5 up to 30 s, x1.25 to 60 s, x1 to 120 s, else x0.75; spirit 60, A 45, B 30, C 20, D 10
+            FreshSlot3();
+            Score(2, 30, 40);
+            Assert.Equal(("Speed_VeryFast", 60), (GlobalData.speedArt, GlobalData.totalScore));
+            Assert.True(GlobalData.spiritFreed && GlobalData.newHighScore);
+            Assert.Equal(SaveData.HighScoreArts.Spirit2, GlobalData.ranking);
+            Assert.Equal("Spirit2", SaveController.GetLevelHighScoreArt(2));
+
+            Score(2, 31, 36);
+            Assert.Equal(("Speed_Fast", 45, SaveData.HighScoreArts.A), (GlobalData.speedArt, GlobalData.totalScore, GlobalData.ranking));
+            Assert.False(GlobalData.spiritFreed || GlobalData.newHighScore);
+            Assert.Equal("Spirit2", SaveController.GetLevelHighScoreArt(2));
+            Score(2, 120, 44);
+            Assert.Equal(("Speed_Slow", 44, SaveData.HighScoreArts.B), (GlobalData.speedArt, GlobalData.totalScore, GlobalData.ranking));
+            Score(2, 121, 27);
+            Assert.Equal(("Speed_VerySlow", 20, SaveData.HighScoreArts.C), (GlobalData.speedArt, GlobalData.totalScore, GlobalData.ranking));
+            Score(2, 121, 26);
+            Assert.Equal(SaveData.HighScoreArts.D, GlobalData.ranking);
+            Score(2, 121, 13);
+            Assert.Equal(SaveData.HighScoreArts.F, GlobalData.ranking);
+            SaveController.DeleteCurrentSave();
+        }
+
+        [Fact]
+        public void UnlocksNeedTheRequiredLevelsAndFreedSpirits()
+        {
+            // A new slot opens what needs nothing: level 2 (and 7, demo-locked on the map) and world 1
+            FreshSlot3();
+            Assert.True(SaveController.LevelUnlocked(2) && SaveController.LevelUnlocked(7));
+            Assert.False(SaveController.LevelUnlocked(3) || SaveController.LevelUnlocked(22));
+            Assert.True(SaveController.MapUnlocked(1) && !SaveController.MapUnlocked(2));
+
+            // Winning level 2 without a spirit opens level 3 only; a freed spirit opens world 2 and level 22
+            Score(2, 100, 50);
+            Assert.True(SaveController.LevelUnlocked(3));
+            Assert.False(SaveController.LevelUnlocked(22) || SaveController.MapUnlocked(2));
+            Score(2, 10, 60);
+            Assert.True(SaveController.LevelUnlocked(22) && SaveController.MapUnlocked(2));
+            SaveController.DeleteCurrentSave();
+        }
+
+        [Fact]
+        public void TriggerStringsGiveTheirKindComparisonCountAndKey()
+        {
+            Trigger time = new Trigger("line", "TR-Time(300/hint");
+            Assert.Equal("hint", time.requiredKey);
+            time.Update(299);
+            Assert.False(time.ready);
+            time.Update(1);
+            Assert.True(time.ready);
+            Assert.Throws<FormatException>(() => new Trigger("line", "TR-Time(300)"));
+
+            // Size and count kinds compare the level's current values; an unknown kind is "PlayerSize > 0"
+            GameplayScreen.player = new Orb(Vector2.Zero, OrbType.Player, 10);
+            foreach ((string info, bool ready) in new[] { ("TR-PlayerSize(>=/10", true), ("TR-PlayerSize(</10", false), ("TR-PlayerSize(=/9/k", false), ("TR-Nothing", true) })
+            {
+                Trigger t = new Trigger("line", info);
+                t.Update(0);
+                Assert.Equal(ready, t.ready);
+            }
+
+            // Directions: "Time(0" is ready at once, even with a key; an unknown string is invalid
+            System.Type igd = typeof(Trigger).Assembly.GetType("Siphon_Spirit.IGDTrigger");
+            Func<string, object> make = s => Activator.CreateInstance(igd, s);
+            object zero = make("Time(0/hint");
+            igd.GetMethod("ZeroTimeCheck").Invoke(zero, null);
+            Assert.True(Get<bool>(zero, "ready"));
+            Assert.Equal("hint", Get<string>(zero, "requiredKey"));
+            Assert.True((bool)igd.GetProperty("Invalid").GetValue(make("None")));
+            object size = make("PlayerSize(>/9");
+            igd.GetMethod("Update").Invoke(size, new object[] { 0 });
+            Assert.True(Get<bool>(size, "ready"));
+        }
+        #endregion
+    }
+}
