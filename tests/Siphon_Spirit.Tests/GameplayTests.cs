@@ -78,25 +78,17 @@ namespace Siphon_Spirit.Tests
             return condition();
         }
 
-        // Clicks until the click has its effect (a click can fall between two frames of a slow game)
-        static void Press(int x, int y, Func<bool> done)
+        // Clicks or presses until it takes effect (a short press can fall between two frames of a slow game)
+        static void Press(int x, int y, Func<bool> done) { Until(() => Click(x, y), done); }
+        static void Hit(string key, Func<bool> done) { Until(() => Key(key), done); }
+        static void Until(Action act, Func<bool> done)
         {
             for (int i = 0; i < 5 && !done(); i++)
             {
-                Click(x, y);
+                act();
                 Within(done, 1500);
             }
-            Assert.True(done(), "no effect of a click at " + x + "," + y);
-        }
-
-        static void Hit(string key, Func<bool> done)
-        {
-            for (int i = 0; i < 5 && !done(); i++)
-            {
-                Key(key);
-                Within(done, 1500);
-            }
-            Assert.True(done(), "no effect of " + key);
+            Assert.True(done(), "no effect on " + ScreenManager.CurrentScreenType + (ScreenManager.ChangingScreens ? " (changing)" : ""));
         }
 
         // The pause menu, over play or over "Click to start"
@@ -159,12 +151,14 @@ namespace Siphon_Spirit.Tests
             Press(512, 384, () => !GlobalData.paused);
         }
 
-        // To the title from wherever the game is (a failed test may leave it anywhere)
+        // To the title from wherever the game is: a level through the pause menu's Map, then Esc twice
+        // (a failed test may leave it anywhere)
         static void Title()
         {
             for (int i = 0; i < 8; i++)
             {
                 WaitFor(() => !ScreenManager.ChangingScreens, 30);
+                Thread.Sleep(200);
                 switch (ScreenManager.CurrentScreenType)
                 {
                     case Type.Intro:
@@ -173,7 +167,11 @@ namespace Siphon_Spirit.Tests
                     case Type.Gameplay:
                         if (GlobalData.levelLost) { Press(870, 480, Leaving()); }
                         else if (Level.cutscene != null) { SkipCutscene(); }
-                        else { ToTitle(); }
+                        else
+                        {
+                            PauseMenu();
+                            Press(500, 437, Leaving());
+                        }
                         break;
                     case Type.Win:
                         Press(512, 384, Leaving());
@@ -188,20 +186,6 @@ namespace Siphon_Spirit.Tests
             }
         }
 
-        // Leaves a level through the pause menu's Map, then goes back to the title
-        static void ToTitle()
-        {
-            if (ScreenManager.CurrentScreenType == Type.Gameplay)
-            {
-                PauseMenu();
-                Press(500, 437, Leaving());
-                WaitScreen(Type.Map);
-            }
-            Hit("Escape", Leaving());
-            WaitScreen(Type.SaveFile);
-            Hit("Escape", Leaving());
-            WaitScreen(Type.Intro);
-        }
         #endregion
 
         [Fact]
@@ -215,7 +199,7 @@ namespace Siphon_Spirit.Tests
             Assert.True(Level.startingPaused && GlobalData.paused);
             Start();
             Assert.False(Level.startingPaused);
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -240,13 +224,13 @@ namespace Siphon_Spirit.Tests
             WaitFor(() => Level.cutscene == null);
             Assert.True(Level.startingPaused);
             Assert.Equal("Level_Song", Get<string>(typeof(Audio), "currentSongName"));
-            ToTitle();
+            Title();
 
             // The pause menu's Yes skips it too
             ToMap(false);
             Enter(3);
             SkipCutscene();
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -273,7 +257,7 @@ namespace Siphon_Spirit.Tests
             Assert.Equal(76 - 24 + 20, GlobalData.particleScore);
             Press(512, 384, Leaving());
             WaitScreen(Type.Map);
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -310,7 +294,7 @@ namespace Siphon_Spirit.Tests
             Steer(30, 745);
             WaitFor(() => Player.Particles < now - 5);
             Steer(512, 384);
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -333,7 +317,7 @@ namespace Siphon_Spirit.Tests
             Steer(512, 445);
             WaitFor(() => !Shows("hint2") && !Shows("arrow"));
             WaitFor(() => Orbs(OrbType.FreeEnergy).Any());
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -363,7 +347,7 @@ namespace Siphon_Spirit.Tests
             Press(512, 384, Leaving());
             WaitScreen(Type.Map);
             Assert.True(SaveController.GetLevelHighScore(3) > 0);
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -410,7 +394,7 @@ namespace Siphon_Spirit.Tests
             Assert.Contains(Orbs(OrbType.FreeEnergy), o => o.Particles == 150);
             Assert.Contains(Read(() => Get<Dictionary<int, Leech>>(Level, "Leeches").Values.ToList()), l => l.IsDying());
             Assert.False(effects());
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -439,7 +423,7 @@ namespace Siphon_Spirit.Tests
             Press(500, 437, Leaving());
             WaitScreen(Type.Map);
             Assert.False(GlobalData.gameplayActive);
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -454,7 +438,7 @@ namespace Siphon_Spirit.Tests
             Assert.Single(Orbs(OrbType.Enemy));
             Assert.Equal(60, Player.Particles);
             Assert.Equal(0, Level.playtime);
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -525,7 +509,7 @@ namespace Siphon_Spirit.Tests
             Assert.Equal(GlobalData.totalScore > score, GlobalData.newHighScore);
             Press(512, 384, Leaving());
             WaitScreen(Type.Map);
-            ToTitle();
+            Title();
         }
 
         [Fact]
@@ -555,7 +539,7 @@ namespace Siphon_Spirit.Tests
             Assert.True(quiet.IsDying() && !quiet.IsDead());
             for (int i = 0; i < 5; i++) { quiet.Update(frame); }
             Assert.True(quiet.IsDead());
-            ToTitle();
+            Title();
         }
 
         #region Rules
