@@ -338,8 +338,9 @@ namespace Siphon_Spirit.Tests
             Assert.True(Shows("hint3"));
             WaitFor(() => !Orbs(OrbType.Enemy).Contains(stageZero) && Values("Shadows").Count == 0);
             WaitFor(() => Orbs(OrbType.Enemy).Any(), 6);
+            WaitFor(() => Read(() => Get<List<Blast>>(Level, "blasts").Any()), 10);
 
-            // Draining the heart: closing cutscene, then the results
+            // The heart shoots; draining it plays the closing cutscene, then the results
             Steer(820, 270);
             WaitFor(() => Level.cutscene != null);
             Assert.Equal(Type.Gameplay, ScreenManager.CurrentScreenType);
