@@ -35,7 +35,7 @@ namespace Siphon_Spirit.Tests
             InEditor(() =>
             {
                 Press(Keys.O);
-                Tap(300, 200);
+                Click(300, 200);
                 WaitFor(() => Field<Dictionary<int, Orb>>("orbs").Count == 1);
                 Orb orb = Field<Dictionary<int, Orb>>("orbs")[0];
                 Assert.Equal((OrbType.Enemy, new Vector2(300, 200), 25), (orb.type, orb.center, orb.Particles));
@@ -65,9 +65,9 @@ namespace Siphon_Spirit.Tests
                 WaitFor(() => Mode() == "orbselect");
                 Hover(437, 150);                                          // the Heart tile
                 WaitFor(() => Field<string>("detailsString").StartsWith("The core of a demon's power."));
-                Tap(437, 150);
+                Click(437, 150);
                 WaitFor(() => Field<CreationMode>("creationMode") == CreationMode.Heart);
-                Tap(860, 562);                                            // the Default Size box
+                Click(860, 562);                                            // the Default Size box
                 Press(Keys.Back, Keys.Back, Keys.D4, Keys.D0);
                 Press(Keys.Tab);
                 WaitFor(() => Mode() == "gameplay");
@@ -84,11 +84,11 @@ namespace Siphon_Spirit.Tests
                 OpenMovementTab();
                 Orb preview = Field<Orb>("oscOrb");
                 Vector2 still = preview.center;
-                Tap(320, 372); Press(Keys.L, Keys.O, Keys.O, Keys.P);     // name
-                Tap(320, 412); Press(Keys.D2);                            // speed X
-                Tap(320, 452); Press(Keys.D2, Keys.D0, Keys.D0);          // size X
+                Click(320, 372); Press(Keys.L, Keys.O, Keys.O, Keys.P);     // name
+                Click(320, 412); Press(Keys.D2);                            // speed X
+                Click(320, 452); Press(Keys.D2, Keys.D0, Keys.D0);          // size X
                 WaitFor(() => preview.center != still);
-                Tap(350, 612);                                            // Add
+                Click(350, 612);                                            // Add
                 WaitFor(() => Field<List<string>>("oscNames").Contains("loop"));
                 LD_Osc osc = Assert.Single(Oscs());
                 Assert.Equal(("loop", 2f, 200), (osc.name, osc.speedX, osc.sizeX));
@@ -101,13 +101,13 @@ namespace Siphon_Spirit.Tests
             InEditor(() =>
             {
                 OpenMovementTab();
-                Tap(320, 372); Press(Keys.W, Keys.A, Keys.V, Keys.E);     // name
-                Tap(350, 612);                                            // Add
+                Click(320, 372); Press(Keys.W, Keys.A, Keys.V, Keys.E);     // name
+                Click(350, 612);                                            // Add
                 WaitFor(() => Field<bool>("osc_SaveVisisble"));
-                Tap(320, 412); Press(Keys.D5);                            // speed X
-                Tap(350, 612);                                            // Save
+                Click(320, 412); Press(Keys.D5);                            // speed X
+                Click(350, 612);                                            // Save
                 WaitFor(() => Oscs().Count == 1 && Oscs()[0].speedX == 5);
-                Tap(350, 642);                                            // Delete
+                Click(350, 642);                                            // Delete
                 WaitFor(() => Oscs().Count == 0);
                 Assert.Empty(Field<List<string>>("oscNames"));
                 Assert.True(Field<bool>("osc_AddVisible"));
@@ -139,11 +139,11 @@ namespace Siphon_Spirit.Tests
         {
             Press(Keys.Tab);
             WaitFor(() => Mode() == "orbselect");
-            Tap(460, 60);
+            Click(460, 60);
             WaitFor(() => Mode() == "oscillation");
         }
 
-        // Keys and clicks held until the game has seen them down and up, so none is lost on a busy machine
+        // Keys held until the game has seen them down and up, so none is lost on a busy machine
         private static void Press(params Keys[] keys)
         {
             foreach (Keys key in keys)
@@ -155,15 +155,6 @@ namespace Siphon_Spirit.Tests
                 Xdo("keyup", name);
                 WaitFor(() => !Controls.KeyDown(key));
             }
-        }
-
-        private static void Tap(int x, int y)
-        {
-            Move(x, y);
-            Xdo("mousedown", "1");
-            WaitFor(() => Controls.currentMouseState.LeftButton == ButtonState.Pressed);
-            Xdo("mouseup", "1");
-            WaitFor(() => Controls.currentMouseState.LeftButton == ButtonState.Released);
         }
 
         // SDL under Xvfb takes the pointer's place from button events only: a wheel tick shows the hover
