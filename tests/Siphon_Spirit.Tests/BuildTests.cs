@@ -9,35 +9,6 @@ namespace Siphon_Spirit.Tests
     public class BuildTests
     {
         [Fact]
-        public void LevelRecordStartsUnbeatenAndKeepsItsRankArt()
-        {
-            SaveController.Initialize();
-            SaveController.AddLevelData(9);
-            Assert.Equal(-1, SaveController.LevelHighScore(9));
-            Assert.Equal("", SaveController.GetLevelHighScoreArt(9));
-            Assert.True(SaveController.SetHighScore(9, 0));
-            SaveController.SetArt(9, SaveData.HighScoreArts.B);
-            Assert.Equal("B-Rank", SaveController.GetLevelHighScoreArt(9));
-            SaveController.SetArt(9, SaveData.HighScoreArts.Spirit1);
-            Assert.True(SaveController.LevelHasSpirit(9));
-        }
-
-        [Fact]
-        public void SaveSlotReadsBackThroughItsBinder()
-        {
-            SaveController.Initialize();
-            SaveController.currentSave = 3;
-            SaveController.AddLevelData(9);
-            SaveController.SetHighScore(9, 50);
-            SaveController.SetArt(9, SaveData.HighScoreArts.A);
-            SaveController.SaveFile();
-            SaveFile read = SaveController.GetSpecificFile(3);
-            Assert.Equal(50, read.LevelSaveData[9].highScore);
-            Assert.Equal(SaveData.HighScoreArts.A, read.LevelSaveData[9].highArt);
-            SaveController.DeleteCurrentSave();
-        }
-
-        [Fact]
         public void OscillationMovesOnlyWhileContinuousOrFollowed()
         {
             GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(250));

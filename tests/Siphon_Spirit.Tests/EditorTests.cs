@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Siphon_Spirit.Screens;
@@ -36,8 +34,8 @@ namespace Siphon_Spirit.Tests
             {
                 Press(Keys.O);
                 Click(300, 200);
-                WaitFor(() => Field<Dictionary<int, Orb>>("orbs").Count == 1);
-                Orb orb = Field<Dictionary<int, Orb>>("orbs")[0];
+                WaitFor(() => Field<Dictionary<int, Orb>>(Current(), "orbs").Count == 1);
+                Orb orb = Field<Dictionary<int, Orb>>(Current(), "orbs")[0];
                 Assert.Equal((OrbType.Enemy, new Vector2(300, 200), 25), (orb.type, orb.center, orb.Particles));
                 Assert.Equal(CreationMode.EnemyOrb, BarMode());
             });
@@ -64,15 +62,15 @@ namespace Siphon_Spirit.Tests
                 Press(Keys.Tab);
                 WaitFor(() => Mode() == "orbselect");
                 Hover(437, 150);                                          // the Heart tile
-                WaitFor(() => Field<string>("detailsString").StartsWith("The core of a demon's power."));
+                WaitFor(() => Field<string>(Current(), "detailsString").StartsWith("The core of a demon's power."));
                 Click(437, 150);
-                WaitFor(() => Field<CreationMode>("creationMode") == CreationMode.Heart);
+                WaitFor(() => Field<CreationMode>(Current(), "creationMode") == CreationMode.Heart);
                 Click(860, 562);                                            // the Default Size box
                 Press(Keys.Back, Keys.Back, Keys.D4, Keys.D0);
                 Press(Keys.Tab);
                 WaitFor(() => Mode() == "gameplay");
-                Assert.Equal(40, Field<int>("createSize"));
-                Assert.Equal((40, CreationMode.Heart), (Field<ControlBar>("controlBar").DefaultSize, BarMode()));
+                Assert.Equal(40, Field<int>(Current(), "createSize"));
+                Assert.Equal((40, CreationMode.Heart), (Field<ControlBar>(Current(), "controlBar").DefaultSize, BarMode()));
             });
         }
 
@@ -82,14 +80,14 @@ namespace Siphon_Spirit.Tests
             InEditor(() =>
             {
                 OpenMovementTab();
-                Orb preview = Field<Orb>("oscOrb");
+                Orb preview = Field<Orb>(Current(), "oscOrb");
                 Vector2 still = preview.center;
                 Click(320, 372); Press(Keys.L, Keys.O, Keys.O, Keys.P);     // name
                 Click(320, 412); Press(Keys.D2);                            // speed X
                 Click(320, 452); Press(Keys.D2, Keys.D0, Keys.D0);          // size X
                 WaitFor(() => preview.center != still);
                 Click(350, 612);                                            // Add
-                WaitFor(() => Field<List<string>>("oscNames").Contains("loop"));
+                WaitFor(() => Field<List<string>>(Current(), "oscNames").Contains("loop"));
                 LD_Osc osc = Assert.Single(Oscs());
                 Assert.Equal(("loop", 2f, 200), (osc.name, osc.speedX, osc.sizeX));
             });
@@ -103,14 +101,14 @@ namespace Siphon_Spirit.Tests
                 OpenMovementTab();
                 Click(320, 372); Press(Keys.W, Keys.A, Keys.V, Keys.E);     // name
                 Click(350, 612);                                            // Add
-                WaitFor(() => Field<bool>("osc_SaveVisisble"));
+                WaitFor(() => Field<bool>(Current(), "osc_SaveVisisble"));
                 Click(320, 412); Press(Keys.D5);                            // speed X
                 Click(350, 612);                                            // Save
                 WaitFor(() => Oscs().Count == 1 && Oscs()[0].speedX == 5);
                 Click(350, 642);                                            // Delete
                 WaitFor(() => Oscs().Count == 0);
-                Assert.Empty(Field<List<string>>("oscNames"));
-                Assert.True(Field<bool>("osc_AddVisible"));
+                Assert.Empty(Field<List<string>>(Current(), "oscNames"));
+                Assert.True(Field<bool>(Current(), "osc_AddVisible"));
             });
         }
 
@@ -157,38 +155,20 @@ namespace Siphon_Spirit.Tests
             }
         }
 
-        // SDL under Xvfb takes the pointer's place from button events only: a wheel tick shows the hover
-        private static void Hover(int x, int y)
-        {
-            Move(x, y);
-            Xdo("click", "5");
-        }
-
-        private static object Editor()
-        {
-            return ((IList)typeof(ScreenManager).GetField("currentScreen", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[0];
-        }
-
-        private static T Field<T>(string name, object owner = null)
-        {
-            owner = owner ?? Editor();
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
-        }
-
         private static string Mode()
         {
-            return Field<object>("myEditMode").ToString();
+            return Field<object>(Current(), "myEditMode").ToString();
         }
 
         private static CreationMode BarMode()
         {
-            object displayer = Field<object>("modeDisplayer", Field<ControlBar>("controlBar"));
+            object displayer = Field<object>(Field<ControlBar>(Current(), "controlBar"), "modeDisplayer");
             return (CreationMode)displayer.GetType().GetProperty("MyMode").GetValue(displayer);
         }
 
         private static List<LD_Osc> Oscs()
         {
-            return Field<LevelData>("levelData").myLD_Oscs;
+            return Field<LevelData>(Current(), "levelData").myLD_Oscs;
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Siphon_Spirit;
 using Microsoft.Xna.Framework.Input;
@@ -68,6 +70,14 @@ namespace Siphon_Spirit.Tests
             Thread.Sleep(100);
         }
 
+        // SDL under Xvfb takes a warped pointer only with a relative step after it
+        public static void Hover(int x, int y, int pause = 150)
+        {
+            Move(x - 1, y);
+            Xdo("mousemove_relative", "--", "1", "0");
+            Thread.Sleep(pause);
+        }
+
         // Presses are held until the game has seen them down and up, so none is lost on a busy machine
         public static void Click(int x, int y)
         {
@@ -91,6 +101,21 @@ namespace Siphon_Spirit.Tests
         {
             WaitFor(() => ScreenManager.CurrentScreenType == type && !ScreenManager.ChangingScreens);
             Thread.Sleep(200);
+        }
+
+        public const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+
+        // A field the game keeps to itself, of an object or (given a type) a static one
+        public static T Field<T>(object owner, string name)
+        {
+            Type type = owner as Type ?? owner.GetType();
+            return (T)type.GetField(name, All).GetValue(owner is Type ? null : owner);
+        }
+
+        // The screen the game shows now
+        public static Screen Current()
+        {
+            return Field<List<Screen>>(typeof(ScreenManager), "currentScreen")[0];
         }
     }
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Siphon_Spirit.Screens;
@@ -22,15 +21,6 @@ namespace Siphon_Spirit.Tests
         public GameplayTests(GameFixture game) { }
 
         #region Helpers
-        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-        // A field of an object, or a static one of a type
-        static T Get<T>(object o, string name)
-        {
-            System.Type t = o as System.Type ?? o.GetType();
-            return (T)t.GetField(name, All).GetValue(o is System.Type ? null : o);
-        }
-
         // Reads game state the game thread may be changing, until a read succeeds
         static T Read<T>(Func<T> read)
         {
@@ -43,24 +33,16 @@ namespace Siphon_Spirit.Tests
 
         static GameplayScreen Level { get { return GameplayScreen.Instance; } }
         static Orb Player { get { return GameplayScreen.player; } }
-        static List<Orb> Orbs(OrbType type) { return Read(() => Get<Dictionary<int, Orb>>(Level, "Enemies").Values.Where(o => o.type == type).ToList()); }
-        static List<object> Values(string dictionary) { return Read(() => Get<IDictionary>(Level, dictionary).Values.Cast<object>().ToList()); }
-        static bool Shows(string key) { return Read(() => Get<InGameDisplay>(Level, "IGD").ContainsKey(key)); }
+        static List<Orb> Orbs(OrbType type) { return Read(() => Field<Dictionary<int, Orb>>(Level, "Enemies").Values.Where(o => o.type == type).ToList()); }
+        static List<object> Values(string dictionary) { return Read(() => Field<IDictionary>(Level, dictionary).Values.Cast<object>().ToList()); }
+        static bool Shows(string key) { return Read(() => Field<InGameDisplay>(Level, "IGD").ContainsKey(key)); }
 
         // A direction that has started (its start trigger fired)
         static bool Visible(string key)
         {
             return Read(() => new[] { "strings", "frontSprites", "backSprites" }
-                .Select(d => Get<IDictionary>(Get<InGameDisplay>(Level, "IGD"), d))
-                .Any(d => d.Contains(key) && Get<bool>(d[key], "activated")));
-        }
-
-        // Moves the mouse so the game sees it move (an absolute xdotool move alone reaches it only with a click)
-        static void Steer(int x, int y)
-        {
-            Move(x - 1, y);
-            Xdo("mousemove_relative", "--", "1", "0");
-            Thread.Sleep(50);
+                .Select(d => Field<IDictionary>(Field<InGameDisplay>(Level, "IGD"), d))
+                .Any(d => d.Contains(key) && Field<bool>(d[key], "activated")));
         }
 
         // True once the game leaves the screen it shows now (a fast fade can pass between two looks)
@@ -69,7 +51,7 @@ namespace Siphon_Spirit.Tests
             Type from = ScreenManager.CurrentScreenType;
             return () => ScreenManager.ChangingScreens || ScreenManager.CurrentScreenType != from;
         }
-        static bool Popup() { return Get<Screen>(typeof(ScreenManager), "popUpScreen") != null; }
+        static bool Popup() { return Field<Screen>(typeof(ScreenManager), "popUpScreen") != null; }
 
         static bool Within(Func<bool> condition, int ms)
         {
@@ -116,7 +98,7 @@ namespace Siphon_Spirit.Tests
             {
                 Enter(2);
                 Start();
-                Steer(512, 250);
+                Hover(512, 250);
                 WaitScreen(Type.Win);
                 Press(512, 384, Leaving());
                 WaitScreen(Type.Map);
@@ -129,7 +111,7 @@ namespace Siphon_Spirit.Tests
             string[] info = GlobalData.allLevelInfo[level].Split(',');
             if (info[12] == "2")
             {
-                Press(850, 50, () => Get<int>(Get<List<Screen>>(typeof(ScreenManager), "currentScreen")[0], "map") == 2);
+                Press(850, 50, () => Field<int>(Current(), "map") == 2);
             }
             Press(Convert.ToInt32(info[13]) + 20, Convert.ToInt32(info[14]) + 20, Leaving());
             WaitScreen(Type.Gameplay);
@@ -139,8 +121,8 @@ namespace Siphon_Spirit.Tests
         static void SkipCutscene()
         {
             Cutscene scene = Level.cutscene;
-            Hit("Escape", () => Get<bool>(scene, "paused"));
-            Press(312, 300, () => Get<bool>(scene, "ending"));
+            Hit("Escape", () => Field<bool>(scene, "paused"));
+            Press(312, 300, () => Field<bool>(scene, "ending"));
             WaitFor(() => Level.cutscene == null);
         }
 
@@ -208,22 +190,22 @@ namespace Siphon_Spirit.Tests
             ToMap(false);
             Enter(3);
             Cutscene scene = Level.cutscene;
-            List<string> script = Get<List<string>>(scene, "cutsceneInput");
+            List<string> script = Field<List<string>>(scene, "cutsceneInput");
             int left = script.Count;
             Press(600, 400, () => script.Count < left);
-            Hit("Escape", () => Get<bool>(scene, "paused"));
-            Press(712, 300, () => !Get<bool>(scene, "paused"));
+            Hit("Escape", () => Field<bool>(scene, "paused"));
+            Press(712, 300, () => !Field<bool>(scene, "paused"));
             // The skip button shows for 2 s after the mouse moves
-            for (int i = 0; i < 5 && !Get<bool>(scene, "ending"); i++)
+            for (int i = 0; i < 5 && !Field<bool>(scene, "ending"); i++)
             {
-                Steer(940, 740);
-                Steer(950, 740);
+                Hover(940, 740);
+                Hover(950, 740);
                 Click(950, 740);
-                Within(() => Get<bool>(scene, "ending"), 1000);
+                Within(() => Field<bool>(scene, "ending"), 1000);
             }
             WaitFor(() => Level.cutscene == null);
             Assert.True(Level.startingPaused);
-            Assert.Equal("Level_Song", Get<string>(typeof(Audio), "currentSongName"));
+            Assert.Equal("Level_Song", Field<string>(typeof(Audio), "currentSongName"));
             Title();
 
             // The pause menu's Yes skips it too
@@ -239,19 +221,19 @@ namespace Siphon_Spirit.Tests
             ToMap(false);
             Enter(2);
             Start();
-            Steer(300, 480);
+            Hover(300, 480);
             WaitFor(() => !Orbs(OrbType.Enemy).Any());
             WaitFor(() => Player.Particles == 68);
             Orb free = Orbs(OrbType.FreeEnergy).Single();
             WaitFor(() =>
             {
-                Steer((int)free.center.X, (int)free.center.Y);
+                Hover((int)free.center.X, (int)free.center.Y, 50);
                 return !Orbs(OrbType.FreeEnergy).Any();
             });
             WaitFor(() => Player.Particles == 76);
 
             // Onto the heart: its core costs (radius / 2) * 3 particles, then it is drained
-            Steer(512, 250);
+            Hover(512, 250);
             WaitFor(() => Level.lostEnergy.Count > 0);
             WaitScreen(Type.Win);
             Assert.Equal(76 - 24 + 20, GlobalData.particleScore);
@@ -269,9 +251,9 @@ namespace Siphon_Spirit.Tests
 
             // The healing orb grows back after being drained
             Orb healer = Orbs(OrbType.HealingOrb).Single();
-            Steer(120, 190);
+            Hover(120, 190);
             WaitFor(() => healer.Particles <= 30);
-            Steer(512, 384);
+            Hover(512, 384);
             Thread.Sleep(300);
             int drained = healer.Particles;
             WaitFor(() => healer.Particles > drained);
@@ -279,21 +261,21 @@ namespace Siphon_Spirit.Tests
             // The rune releases its three free energies, the turret's blasts hit, the bomb explodes
             EnergyEmitter rune = (EnergyEmitter)Values("Emitters").Single();
             WaitFor(() => rune.releases == 0);
-            WaitFor(() => Read(() => Get<List<Blast>>(Level, "blasts").Any()));
+            WaitFor(() => Read(() => Field<List<Blast>>(Level, "blasts").Any()));
             WaitFor(() => Level.lostEnergy.Count > 0);
             WaitFor(() => Values("Bombs").Count == 0);
 
             // A larger orb and a void drain the player
             Orb big = Orbs(OrbType.Enemy).Single();
             int before = big.Particles;
-            Steer(750, 380);
+            Hover(750, 380);
             WaitFor(() => big.Particles > before);
-            Steer(512, 384);
+            Hover(512, 384);
             Thread.Sleep(300);
             int now = Player.Particles;
-            Steer(30, 745);
+            Hover(30, 745);
             WaitFor(() => Player.Particles < now - 5);
-            Steer(512, 384);
+            Hover(512, 384);
             Title();
         }
 
@@ -306,15 +288,15 @@ namespace Siphon_Spirit.Tests
             Start();
             Assert.True(Visible("hint1"));
             Assert.False(Visible("hint2"));
-            int triggers = Read(() => Get<IList>(Level, "triggers").Count);
+            int triggers = Read(() => Field<IList>(Level, "triggers").Count);
 
             // hint2 waits for hint1 to go (4 s); Miranda's run waits for it too
             WaitFor(() => Visible("hint2") && !Shows("hint1"), 10);
-            WaitFor(() => Read(() => Get<IList>(Level, "triggers").Count) < triggers);
+            WaitFor(() => Read(() => Field<IList>(Level, "triggers").Count) < triggers);
             Assert.True(Visible("arrow"));
 
             // Absorbing the purple orb ends hint2 (PlayerSize) and the arrow (PurpleCount) and spawns free energy
-            Steer(512, 445);
+            Hover(512, 445);
             WaitFor(() => !Shows("hint2") && !Shows("arrow"));
             WaitFor(() => Orbs(OrbType.FreeEnergy).Any());
             Title();
@@ -332,16 +314,16 @@ namespace Siphon_Spirit.Tests
             Orb stageZero = Orbs(OrbType.Enemy).Single();
 
             // Feeding the Reveal spell: the stage-1 heart appears, the stage-0 orb and the shadows fade out
-            Steer(420, 600);
+            Hover(420, 600);
             WaitFor(() => Orbs(OrbType.Heart).Any());
-            Assert.Equal(1, Get<int>(Level, "revealLevel"));
+            Assert.Equal(1, Field<int>(Level, "revealLevel"));
             Assert.True(Shows("hint3"));
             WaitFor(() => !Orbs(OrbType.Enemy).Contains(stageZero) && Values("Shadows").Count == 0);
             WaitFor(() => Orbs(OrbType.Enemy).Any(), 6);
-            WaitFor(() => Read(() => Get<List<Blast>>(Level, "blasts").Any()), 10);
+            WaitFor(() => Read(() => Field<List<Blast>>(Level, "blasts").Any()), 10);
 
             // The heart shoots; draining it plays the closing cutscene, then the results
-            Steer(820, 270);
+            Hover(820, 270);
             WaitFor(() => Level.cutscene != null);
             Assert.Equal(Type.Gameplay, ScreenManager.CurrentScreenType);
             WaitScreen(Type.Win);
@@ -356,7 +338,7 @@ namespace Siphon_Spirit.Tests
         {
             ToMap(false);
             Enter(22);
-            Func<bool> effects = () => Read(() => Get<IList>(Level, "spellEffects").Count > 0);
+            Func<bool> effects = () => Read(() => Field<IList>(Level, "spellEffects").Count > 0);
 
             // Feeds the spell at x on the bottom row of a restarted level
             Action<int> feed = x =>
@@ -364,7 +346,7 @@ namespace Siphon_Spirit.Tests
                 Hit("r", () => Level.startingPaused);
                 Start();
                 int spells = Values("Spells").Count;
-                Steer(x, 620);
+                Hover(x, 620);
                 WaitFor(() => Values("Spells").Count < spells);
             };
             feed(150);
@@ -377,11 +359,11 @@ namespace Siphon_Spirit.Tests
             Assert.True(Orbs(OrbType.FreeEnergy).Count > 10);
             feed(510);
             Assert.True(Player.mirrorShielded);
-            WaitFor(() => Read(() => Get<List<Blast>>(Level, "blasts").Any(b => b.purified)));
+            WaitFor(() => Read(() => Field<List<Blast>>(Level, "blasts").Any(b => b.purified)));
             feed(630);
             Assert.True(GlobalData.LeechDestroyTimer > 0 && GlobalData.LeechScared);
-            Leech miasma = Read(() => Get<Dictionary<int, Leech>>(Level, "Leeches").Values.Single(l => Get<LeechType>(l, "type") == LeechType.Miasma));
-            Steer((int)miasma.center.X, (int)miasma.center.Y);
+            Leech miasma = Read(() => Field<Dictionary<int, Leech>>(Level, "Leeches").Values.Single(l => Field<LeechType>(l, "type") == LeechType.Miasma));
+            Hover((int)miasma.center.X, (int)miasma.center.Y);
             WaitFor(() => miasma.IsDying());
             feed(750);
             Assert.Equal(0f, GlobalData.SpeedMod);
@@ -390,10 +372,10 @@ namespace Siphon_Spirit.Tests
             // Conversion, silent: the large orb and the nearby void turn into free energy, with no effect shown
             Hit("r", () => Level.startingPaused);
             Start();
-            Steer(870, 620);
+            Hover(870, 620);
             WaitFor(() => !Orbs(OrbType.Enemy).Any());
             Assert.Contains(Orbs(OrbType.FreeEnergy), o => o.Particles == 150);
-            Assert.Contains(Read(() => Get<Dictionary<int, Leech>>(Level, "Leeches").Values.ToList()), l => l.IsDying());
+            Assert.Contains(Read(() => Field<Dictionary<int, Leech>>(Level, "Leeches").Values.ToList()), l => l.IsDying());
             Assert.False(effects());
             Title();
         }
@@ -404,7 +386,7 @@ namespace Siphon_Spirit.Tests
             ToMap(false);
             Enter(2);
             Start();
-            Steer(300, 480);
+            Hover(300, 480);
             WaitFor(() => !Orbs(OrbType.Enemy).Any());
             PauseMenu();
             Vector2 at = Player.center;
@@ -433,7 +415,7 @@ namespace Siphon_Spirit.Tests
             ToMap(false);
             Enter(2);
             Start();
-            Steer(300, 480);
+            Hover(300, 480);
             WaitFor(() => !Orbs(OrbType.Enemy).Any());
             Hit("space", () => Level.startingPaused);
             Assert.Single(Orbs(OrbType.Enemy));
@@ -456,7 +438,7 @@ namespace Siphon_Spirit.Tests
             Action lose = () =>
             {
                 Start();
-                Steer(880, 380);
+                Hover(880, 380);
                 WaitFor(() => GlobalData.levelLost);
             };
             lose();
@@ -480,18 +462,18 @@ namespace Siphon_Spirit.Tests
             ToMap(true);
             Enter(2);
             Start();
-            Steer(512, 250);
+            Hover(512, 250);
             WaitScreen(Type.Win);
             Assert.True(GlobalData.newHighScore);
             Assert.True(GlobalData.spiritFreed);
             Assert.Equal("Speed_VeryFast", GlobalData.speedArt);
             Assert.Equal((int)(GlobalData.particleScore * 1.5), GlobalData.totalScore);
-            Assert.True(Get<bool>(Game1.Instance.Achievements, "active"));
+            Assert.True(Field<bool>(Game1.Instance.Achievements, "active"));
             int score = GlobalData.totalScore;
 
             Press(512, 384, Leaving());
             WaitScreen(Type.Map);
-            List<MapObject> icons = Get<List<MapObject>>(Get<List<Screen>>(typeof(ScreenManager), "currentScreen")[0], "mapObjects");
+            List<MapObject> icons = Field<List<MapObject>>(Current(), "mapObjects");
             Assert.Contains(icons, i => i.number == 2 && i.image.EndsWith("Skeleton2") && i.hasSpirit);
             Assert.Contains(icons, i => i.number == 3 && i.unlocked && i.animating);
             Assert.Contains(icons, i => i.number == 22 && i.unlocked);
@@ -501,12 +483,12 @@ namespace Siphon_Spirit.Tests
             Assert.Equal(new[] { Achievement.achieves.BeatALevel }, saved.Achievements);
 
             // A second win: no new toast; the banner only for a better score
-            WaitFor(() => !Get<bool>(Game1.Instance.Achievements, "active"), 10);
+            WaitFor(() => !Field<bool>(Game1.Instance.Achievements, "active"), 10);
             Enter(2);
             Start();
-            Steer(512, 250);
+            Hover(512, 250);
             WaitScreen(Type.Win);
-            Assert.False(Get<bool>(Game1.Instance.Achievements, "active"));
+            Assert.False(Field<bool>(Game1.Instance.Achievements, "active"));
             Assert.Equal(GlobalData.totalScore > score, GlobalData.newHighScore);
             Press(512, 384, Leaving());
             WaitScreen(Type.Map);
@@ -567,6 +549,7 @@ namespace Siphon_Spirit.Tests
         {
             // Level 2: x1.5 up to 30 s, x1.25 to 60 s, x1 to 120 s, else x0.75; spirit 60, A 45, B 30, C 20, D 10
             FreshSlot3();
+            Assert.Equal((-1, ""), (SaveController.LevelHighScore(2), SaveController.GetLevelHighScoreArt(2)));
             Score(2, 30, 40);
             Assert.Equal(("Speed_VeryFast", 60), (GlobalData.speedArt, GlobalData.totalScore));
             Assert.True(GlobalData.spiritFreed && GlobalData.newHighScore);
@@ -631,12 +614,12 @@ namespace Siphon_Spirit.Tests
             Func<string, object> make = s => Activator.CreateInstance(igd, s);
             object zero = make("Time(0/hint");
             igd.GetMethod("ZeroTimeCheck").Invoke(zero, null);
-            Assert.True(Get<bool>(zero, "ready"));
-            Assert.Equal("hint", Get<string>(zero, "requiredKey"));
+            Assert.True(Field<bool>(zero, "ready"));
+            Assert.Equal("hint", Field<string>(zero, "requiredKey"));
             Assert.True((bool)igd.GetProperty("Invalid").GetValue(make("None")));
             object size = make("PlayerSize(>/9");
             igd.GetMethod("Update").Invoke(size, new object[] { 0 });
-            Assert.True(Get<bool>(size, "ready"));
+            Assert.True(Field<bool>(size, "ready"));
         }
         #endregion
     }

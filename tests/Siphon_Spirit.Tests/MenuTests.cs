@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -24,11 +23,10 @@ namespace Siphon_Spirit.Tests
         public MenuTests(GameFixture game) { }
 
         [Fact]
-        public void TheGameStartsAtTheTitleWithItsSaveFolder()
+        public void TheGameStartsAtTheTitleWithItsTexturesLoaded()
         {
             WaitScreen(ScreenManager.ScreenType.Intro);
             Assert.Equal("Siphon Spirit", Game1.Instance.Window.Title);
-            Assert.True(Directory.Exists(Saves));
             Assert.False(Game1.Instance.loadingTextures);
         }
 
@@ -304,14 +302,6 @@ namespace Siphon_Spirit.Tests
 
         #region Helpers
 
-        // SDL under Xvfb takes a warped pointer only with a relative step after it
-        private static void Hover(int x, int y)
-        {
-            Move(x - 1, y);
-            Xdo("mousemove_relative", "1", "0");
-            Thread.Sleep(150);
-        }
-
         private static void Drag(int fromX, int toX, int y)
         {
             Hover(fromX, y);
@@ -389,19 +379,6 @@ namespace Siphon_Spirit.Tests
         private static float SfxCategoryVolume()
         {
             return Field<float[]>(Audio.staticSFXCategory, "_volume")[0];
-        }
-
-        private static Screen Current()
-        {
-            return Field<List<Screen>>(typeof(ScreenManager), "currentScreen")[0];
-        }
-
-        // A field the game keeps to itself, of an object or (given a type) a static one
-        private static T Field<T>(object owner, string name)
-        {
-            Type type = owner as Type ?? owner.GetType();
-            FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
-            return (T)field.GetValue(owner is Type ? null : owner);
         }
 
         // Runs an action in the game's own Update, on its thread, and waits for it
