@@ -15,6 +15,8 @@ namespace Siphon_Spirit
         private static Dictionary<string, TextureData> texturesIGD = new Dictionary<string, TextureData>();
         private static Dictionary<string, TextureData> texturesOpen = new Dictionary<string, TextureData>();
         private static Dictionary<string, TextureData> texturesClose = new Dictionary<string, TextureData>();
+        // Held for every read and change of the tables above: a loading thread adds while the main thread draws
+        private static object tableLock = new object();
         public static List<TextureData> particles = new List<TextureData>();
 
         public static List<string> pngs = new List<string>();
@@ -27,39 +29,42 @@ namespace Siphon_Spirit
         /// <returns></returns>
         public static TextureData Texture(string key)
         {
-            TextureData textureToReturn = null;
-            if (!textureLocations.ContainsKey(key))
+            lock (tableLock)
             {
-                Game1.debugger.AddDebugMessage("***" + key + " was not found in the TextureManager.  Crashing now...***", 
-                    Debugger.DebugType.General);
-                Orb o = null; o.ToString();
+                TextureData textureToReturn = null;
+                if (!textureLocations.ContainsKey(key))
+                {
+                    Game1.debugger.AddDebugMessage("***" + key + " was not found in the TextureManager.  Crashing now...***", 
+                        Debugger.DebugType.General);
+                    Orb o = null; o.ToString();
+                }
+                if (textureLocations[key].Count == 0)
+                {
+                    Game1.debugger.AddDebugMessage("***" + key + " was not found in the TextureManager.  Crashing now...***",
+                        Debugger.DebugType.General);
+                    Orb o = null; o.ToString();
+                }
+                switch (textureLocations[key][0])
+                {
+                    case ContentManagers.General:
+                        if (texturesGeneral.TryGetValue(key, out textureToReturn))
+                            return textureToReturn;
+                        break;
+                    case ContentManagers.InGameDisplays:
+                        if (texturesIGD.TryGetValue(key, out textureToReturn))
+                            return textureToReturn;
+                        break;
+                    case ContentManagers.OpenCutscene:
+                        if (texturesOpen.TryGetValue(key, out textureToReturn))
+                            return textureToReturn;
+                        break;
+                    case ContentManagers.CloseCutscene:
+                        if (texturesClose.TryGetValue(key, out textureToReturn))
+                            return textureToReturn;
+                        break;
+                }
+                return null;
             }
-            if (textureLocations[key].Count == 0)
-            {
-                Game1.debugger.AddDebugMessage("***" + key + " was not found in the TextureManager.  Crashing now...***",
-                    Debugger.DebugType.General);
-                Orb o = null; o.ToString();
-            }
-            switch (textureLocations[key][0])
-            {
-                case ContentManagers.General:
-                    if (texturesGeneral.TryGetValue(key, out textureToReturn))
-                        return textureToReturn;
-                    break;
-                case ContentManagers.InGameDisplays:
-                    if (texturesIGD.TryGetValue(key, out textureToReturn))
-                        return textureToReturn;
-                    break;
-                case ContentManagers.OpenCutscene:
-                    if (texturesOpen.TryGetValue(key, out textureToReturn))
-                        return textureToReturn;
-                    break;
-                case ContentManagers.CloseCutscene:
-                    if (texturesClose.TryGetValue(key, out textureToReturn))
-                        return textureToReturn;
-                    break;
-            }
-            return null;
         }
 
         /// <summary>
@@ -147,53 +152,59 @@ namespace Siphon_Spirit
         /// <param name="textureName">The name of the texture.png</param>
         public static void GetTexture(ContentManagers manager, string textureName)
         {
-            if (textureLocations.ContainsKey(textureName) && textureLocations[textureName].Contains(manager))
-                return;
+            lock (tableLock)
+            {
+                if (textureLocations.ContainsKey(textureName) && textureLocations[textureName].Contains(manager))
+                    return;
+            }
 
             Game1.debugger.AddDebugMessage("Attempting to load the texture " + textureName + " into the manager " + manager,
                 Debugger.DebugType.ImageLoading);
             Texture2D texture = GetThisTexture(manager, textureName);
-            if (texture != null)
+            lock (tableLock)
             {
-                AddToTextureLocations(textureName, manager);
-                switch (manager)
+                if (texture != null)
                 {
-                    case ContentManagers.General:
-                        texturesGeneral.Add(textureName, new TextureData());
-                        texturesGeneral[textureName].texture = texture;
-                        texturesGeneral[textureName].rectangle = new Rectangle(0, 0,
-                            texturesGeneral[textureName].texture.Width, texturesGeneral[textureName].texture.Height);
-                        texturesGeneral[textureName].origin = new Vector2(texturesGeneral[textureName].texture.Width / 2,
-                            texturesGeneral[textureName].texture.Height / 2);
-                        texturesGeneral[textureName].loaded = true;
-                        break;
-                    case ContentManagers.InGameDisplays:
-                        texturesIGD.Add(textureName, new TextureData());
-                        texturesIGD[textureName].texture = texture;
-                        texturesIGD[textureName].rectangle = new Rectangle(0, 0,
-                            texturesIGD[textureName].texture.Width, texturesIGD[textureName].texture.Height);
-                        texturesIGD[textureName].origin = new Vector2(texturesIGD[textureName].texture.Width / 2,
-                            texturesIGD[textureName].texture.Height / 2);
-                        texturesIGD[textureName].loaded = true;
-                        break;
-                    case ContentManagers.OpenCutscene:
-                        texturesOpen.Add(textureName, new TextureData());
-                        texturesOpen[textureName].texture = texture;
-                        texturesOpen[textureName].rectangle = new Rectangle(0, 0,
-                            texturesOpen[textureName].texture.Width, texturesOpen[textureName].texture.Height);
-                        texturesOpen[textureName].origin = new Vector2(texturesOpen[textureName].texture.Width / 2,
-                            texturesOpen[textureName].texture.Height / 2);
-                        texturesOpen[textureName].loaded = true;
-                        break;
-                    case ContentManagers.CloseCutscene:
-                        texturesClose.Add(textureName, new TextureData());
-                        texturesClose[textureName].texture = texture;
-                        texturesClose[textureName].rectangle = new Rectangle(0, 0,
-                            texturesClose[textureName].texture.Width, texturesClose[textureName].texture.Height);
-                        texturesClose[textureName].origin = new Vector2(texturesClose[textureName].texture.Width / 2,
-                            texturesClose[textureName].texture.Height / 2);
-                        texturesClose[textureName].loaded = true;
-                        break;
+                    AddToTextureLocations(textureName, manager);
+                    switch (manager)
+                    {
+                        case ContentManagers.General:
+                            texturesGeneral.Add(textureName, new TextureData());
+                            texturesGeneral[textureName].texture = texture;
+                            texturesGeneral[textureName].rectangle = new Rectangle(0, 0,
+                                texturesGeneral[textureName].texture.Width, texturesGeneral[textureName].texture.Height);
+                            texturesGeneral[textureName].origin = new Vector2(texturesGeneral[textureName].texture.Width / 2,
+                                texturesGeneral[textureName].texture.Height / 2);
+                            texturesGeneral[textureName].loaded = true;
+                            break;
+                        case ContentManagers.InGameDisplays:
+                            texturesIGD.Add(textureName, new TextureData());
+                            texturesIGD[textureName].texture = texture;
+                            texturesIGD[textureName].rectangle = new Rectangle(0, 0,
+                                texturesIGD[textureName].texture.Width, texturesIGD[textureName].texture.Height);
+                            texturesIGD[textureName].origin = new Vector2(texturesIGD[textureName].texture.Width / 2,
+                                texturesIGD[textureName].texture.Height / 2);
+                            texturesIGD[textureName].loaded = true;
+                            break;
+                        case ContentManagers.OpenCutscene:
+                            texturesOpen.Add(textureName, new TextureData());
+                            texturesOpen[textureName].texture = texture;
+                            texturesOpen[textureName].rectangle = new Rectangle(0, 0,
+                                texturesOpen[textureName].texture.Width, texturesOpen[textureName].texture.Height);
+                            texturesOpen[textureName].origin = new Vector2(texturesOpen[textureName].texture.Width / 2,
+                                texturesOpen[textureName].texture.Height / 2);
+                            texturesOpen[textureName].loaded = true;
+                            break;
+                        case ContentManagers.CloseCutscene:
+                            texturesClose.Add(textureName, new TextureData());
+                            texturesClose[textureName].texture = texture;
+                            texturesClose[textureName].rectangle = new Rectangle(0, 0,
+                                texturesClose[textureName].texture.Width, texturesClose[textureName].texture.Height);
+                            texturesClose[textureName].origin = new Vector2(texturesClose[textureName].texture.Width / 2,
+                                texturesClose[textureName].texture.Height / 2);
+                            texturesClose[textureName].loaded = true;
+                            break;
+                    }
                 }
             }
         }
@@ -205,11 +216,14 @@ namespace Siphon_Spirit
         /// <returns>False if already loaded; true otherwise</returns>
         public static bool AddTextureFromPNG(string textureKey)
         {
-            if (texturesGeneral.ContainsKey(textureKey))
-                return false;
-            AddToTextureLocations(textureKey, ContentManagers.General);
-            texturesGeneral.Add(textureKey, new TextureData());
-            return true;
+            lock (tableLock)
+            {
+                if (texturesGeneral.ContainsKey(textureKey))
+                    return false;
+                AddToTextureLocations(textureKey, ContentManagers.General);
+                texturesGeneral.Add(textureKey, new TextureData());
+                return true;
+            }
         }
         /// <summary>
         /// Logs the fact that a content manager has loaded a certain texture.
@@ -218,11 +232,14 @@ namespace Siphon_Spirit
         /// <param name="manager">The content manager the texture was loaded into.</param>
         private static void AddToTextureLocations(string textureKey, ContentManagers manager)
         {
-            if (!textureLocations.ContainsKey(textureKey))
+            lock (tableLock)
             {
-                textureLocations.Add(textureKey, new List<ContentManagers>());
+                if (!textureLocations.ContainsKey(textureKey))
+                {
+                    textureLocations.Add(textureKey, new List<ContentManagers>());
+                }
+                textureLocations[textureKey].Add(manager);
             }
-            textureLocations[textureKey].Add(manager);
         }
 
         /// <summary>
@@ -236,38 +253,45 @@ namespace Siphon_Spirit
                 case ContentManagers.General:
                     Game1.debugger.AddDebugMessage("Unloading all content from General.", Debugger.DebugType.ImageLoading);
                     Game1.Instance.Content.Unload();
-                    texturesGeneral.Clear();
+                    lock (tableLock)
+                        texturesGeneral.Clear();
                     break;
                 case ContentManagers.OpenCutscene:
                     Game1.debugger.AddDebugMessage("Unloading all content from Cutscene In.", Debugger.DebugType.ImageLoading);
                     Game1.Instance.contentOpenCutscene.Unload();
-                    texturesOpen.Clear();
+                    lock (tableLock)
+                        texturesOpen.Clear();
                     break;
                 case ContentManagers.CloseCutscene:
                     Game1.debugger.AddDebugMessage("Unloading all content from Cutscene Out.", Debugger.DebugType.ImageLoading);
                     Game1.Instance.contentCloseCutscene.Unload();
-                    texturesClose.Clear();
+                    lock (tableLock)
+                        texturesClose.Clear();
                     break;
                 case ContentManagers.InGameDisplays:
                     Game1.debugger.AddDebugMessage("Unloading all content from In Game Displays.", Debugger.DebugType.ImageLoading);
                     Game1.Instance.contentInGameDisplays.Unload();
-                    texturesIGD.Clear();
+                    lock (tableLock)
+                        texturesIGD.Clear();
                     break;
             }
             //Astute students may notice the odd LINQ statement here.  Made necessary by the collection being modified inside of the loop.
-            List<string> keys = textureLocations.Keys.ToList();
-            for (int i = 0; i < keys.Count; i++)
+            lock (tableLock)
             {
-                String s = keys[i];
-                if (textureLocations[s].Contains(manager))
+                List<string> keys = textureLocations.Keys.ToList();
+                for (int i = 0; i < keys.Count; i++)
                 {
-                    textureLocations[s].Remove(manager);
-                }
-                if (textureLocations[s].Count == 0)
-                {
-                    Game1.debugger.AddDebugMessage("--Texture " + s +
-                        " is no longer available.", Debugger.DebugType.ImageLoading);
-                    textureLocations.Remove(s);
+                    String s = keys[i];
+                    if (textureLocations[s].Contains(manager))
+                    {
+                        textureLocations[s].Remove(manager);
+                    }
+                    if (textureLocations[s].Count == 0)
+                    {
+                        Game1.debugger.AddDebugMessage("--Texture " + s +
+                            " is no longer available.", Debugger.DebugType.ImageLoading);
+                        textureLocations.Remove(s);
+                    }
                 }
             }
         }
