@@ -205,6 +205,7 @@ namespace Siphon_Spirit
             if (milliseconds == 0)
             {
                 pos = new Vector2(x, y);
+                moving = false;
                 return;
             }
 
@@ -213,6 +214,7 @@ namespace Siphon_Spirit
             posChangePerSecond.Y = (float)(y - pos.Y) / ((float)milliseconds / (float)1000);
             targetPos = new Vector2(x, y);
             moving = true;
+            smoothMoving = false;
         }
 
         public void StartTravel(int x, int y, int milliseconds, int smoothMilliseconds) // we don't need an average speed version, who would want that?
@@ -220,6 +222,7 @@ namespace Siphon_Spirit
             if (milliseconds == 0)
             {
                 pos = new Vector2(x, y);
+                moving = false;
                 return;
             }
 
@@ -246,6 +249,7 @@ namespace Siphon_Spirit
 
             moving = true;
             smoothMoving = true;
+            distanceSmooth = -1;
         }
 
         private bool PosChangeFinished() // below algorithm is same as for actual pos change when not smoothMoving
@@ -307,6 +311,7 @@ namespace Siphon_Spirit
             if (milliseconds == 0)
             {
                 alpha = targetAlpha;
+                currentFading = false;
                 return;
             }
 

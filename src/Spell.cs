@@ -27,6 +27,7 @@ namespace Siphon_Spirit
         float closeHaloAlpha;
         SpellType spellType;
         bool controlledFading;
+        float fadeRate;
         bool silent;
 
         #endregion
@@ -143,6 +144,7 @@ namespace Siphon_Spirit
         public void BeginHiddenFadeIn()
         {
             controlledFading = true;
+            fadeRate = 0.012f;
         }
 
         // for battleArea spells, as it is linked to particles layed
@@ -172,20 +174,18 @@ namespace Siphon_Spirit
             // controlled fading that isn't instantaneous
             if (controlledFading)
             {
-                float rate = 0.012f;
-
                 // rate to disappear gets faster...
-                if (alpha > 0.118f && rate == 0.012f)
-                    rate = 0.008f;
+                if (alpha > 0.118f && fadeRate == 0.012f)
+                    fadeRate = 0.008f;
 
-                else if (alpha > 0.250f && rate == 0.008f)
-                    rate = 0.004f;
+                else if (alpha > 0.250f && fadeRate == 0.008f)
+                    fadeRate = 0.004f;
 
                 // ...until disappering is very fast, then slows down again to appear
-                else if (alpha > 0.500f && rate == 0.004f)
-                    rate = 0.025f;
+                else if (alpha > 0.500f && fadeRate == 0.004f)
+                    fadeRate = 0.025f;
 
-                alpha += rate;
+                alpha += fadeRate;
 
                 if (alpha >= 1)
                 {

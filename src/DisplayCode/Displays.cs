@@ -23,6 +23,7 @@ namespace Siphon_Spirit
         public bool    repeats = true,
                        flip;
         bool           flashingDeath;
+        Texture2D      flashTexture;  // the last death-flash copy drawn
         public bool FlashingDeath
         {
             get { return flashingDeath; }
@@ -142,12 +143,14 @@ namespace Siphon_Spirit
 
             if ( flashingDeath )
             {
+                if ( flashTexture != null )
+                    flashTexture.Dispose();  // the last frame's copy, drawn by now
                 int arraySize = tempTex.Width * tempTex.Height;
                 Color[] texData = new Color[ arraySize ];
                 switch ( currFrame )
                 {
                     case 2 :
-                        tempTex = new Texture2D( Game1.Instance.GraphicsDevice, tempTex.Width, tempTex.Height );
+                        tempTex = flashTexture = new Texture2D( Game1.Instance.GraphicsDevice, tempTex.Width, tempTex.Height );
                         TextureManager.Texture( texName ).texture.GetData( texData );
                         for ( int i = 0; i < arraySize; i++ )
                         {
@@ -161,7 +164,7 @@ namespace Siphon_Spirit
                         tempTex.SetData( texData );
                         break;
                     case 4 :
-                        tempTex = new Texture2D( Game1.Instance.GraphicsDevice, tempTex.Width, tempTex.Height );
+                        tempTex = flashTexture = new Texture2D( Game1.Instance.GraphicsDevice, tempTex.Width, tempTex.Height );
                         TextureManager.Texture( texName ).texture.GetData( texData );
                         for ( int i = 0; i < arraySize; i++ )
                         {
@@ -175,7 +178,7 @@ namespace Siphon_Spirit
                         tempTex.SetData( texData );
                         break;
                     case 5 :
-                        tempTex = new Texture2D( Game1.Instance.GraphicsDevice, tempTex.Width, tempTex.Height );
+                        tempTex = flashTexture = new Texture2D( Game1.Instance.GraphicsDevice, tempTex.Width, tempTex.Height );
                         TextureManager.Texture( texName ).texture.GetData( texData );
                         for ( int i = 0; i < arraySize; i++ )
                         {
@@ -190,7 +193,7 @@ namespace Siphon_Spirit
                         break;
                     case 8 :
                     case 9 :
-                        tempTex = new Texture2D( Game1.Instance.GraphicsDevice, tempTex.Width, tempTex.Height );
+                        tempTex = flashTexture = new Texture2D( Game1.Instance.GraphicsDevice, tempTex.Width, tempTex.Height );
                         TextureManager.Texture( texName ).texture.GetData( texData );
                         for ( int i = 0; i < arraySize; i++ )
                         {

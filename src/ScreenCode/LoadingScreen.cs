@@ -11,6 +11,7 @@ namespace Siphon_Spirit.Screens
         public override void Initialize()
         {
             MyScreenType = ScreenManager.ScreenType.Loading;
+            LoadingOrb = new Orb( new Vector2( 455, 373 ), OrbType.Loading, 1 );
             GlobalData.percentFinishedLoading = 100;
             
             base.Initialize();

@@ -298,13 +298,18 @@ namespace Siphon_Spirit
 
         public static void OutputTextures()
         {
-            TextWriter tw = new StreamWriter("TextureOutput.txt");
-            foreach (String s in textureLocations.Keys)
+            using (TextWriter tw = new StreamWriter("TextureOutput.txt"))
             {
-                tw.WriteLine(s);
+                lock (tableLock)
+                {
+                    foreach (String s in textureLocations.Keys)
+                    {
+                        tw.WriteLine(s);
+                    }
+                }
+                tw.Flush();
+                tw.Close();
             }
-            tw.Flush();
-            tw.Close();
         }
         /// <summary>
         /// Gets the texture with the name you provide.  Expected to load from .xnb first, 

@@ -29,11 +29,18 @@ namespace Siphon_Spirit {
                 client.EnableSsl = true;
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
                 client.UseDefaultCredentials = false;
-                client.Credentials = new NetworkCredential(from.Address, "CRASH_MAIL_PASSWORD");
-                using (MailMessage message = new MailMessage(from, to) { Subject = subject, Body = version + "\n" + status + "\n" + e.ToString() + "\n\n" + Game1.debugger.SpecialMessage + "\n\n" + Game1.debugger.ToString() }) {
-                    client.Send(message);
+                client.Credentials = new NetworkCredential(from.Address, Environment.GetEnvironmentVariable("SIPHON_SMTP_PASSWORD"));  // setting: the mail account's password
+                string sent = "Crash data has been sent to Northwind Studio.";
+                try {
+                    using (MailMessage message = new MailMessage(from, to) { Subject = subject, Body = version + "\n" + status + "\n" + e.ToString() + "\n\n" + Game1.debugger?.SpecialMessage + "\n\n" + Game1.debugger?.ToString() }) {
+                        client.Send(message);
+                    }
                 }
-                MessageBox.Show("An error has occured.  We are sorry :(  Crash data has been sent to Northwind Studio.");
+                catch (Exception) {
+                    // offline, login refused: the notice still shows, with the crash itself
+                    sent = "Crash data could not be sent:\n" + e.Message;
+                }
+                MessageBox.Show("An error has occured.  We are sorry :(  " + sent);
             }
         }
     }

@@ -239,6 +239,7 @@ namespace Siphon_Spirit
             {
                 scale = targetScale; //set
                 scaleChangePerSecond = 0;
+                currentScaling = false;
             }
             else //time
             {
@@ -274,6 +275,8 @@ namespace Siphon_Spirit
             distanceSmooth = -1;
             alpha = 0;
             distanceSmooth = -1;
+            currentFading = false;
+            currentScaling = false;
         }
 
         /// <summary>
@@ -288,6 +291,7 @@ namespace Siphon_Spirit
             {
                 alpha = targetAlpha;
                 alphaChangePerSecond = 0;
+                currentFading = false;
             }
             else //fading
             {
@@ -308,6 +312,7 @@ namespace Siphon_Spirit
             if (milliseconds == 0) //no time
             {
                 pos = new Vector2(x, y);
+                moving = false;
             }
             else //time!
             {
@@ -316,6 +321,7 @@ namespace Siphon_Spirit
                 posChangePerSecond.Y = (y - pos.Y) / (((float)milliseconds) / 1000);
                 targetPos = new Vector2(x, y);
                 moving = true;
+                smoothMoving = false;
             }
         }
 
@@ -331,6 +337,7 @@ namespace Siphon_Spirit
             if (milliseconds == 0) //no time
             {
                 pos = new Vector2(x, y);
+                moving = false;
             }
             else  //time!
             {
@@ -350,6 +357,7 @@ namespace Siphon_Spirit
                     oldPos = pos;
                     moving = true;
                     smoothMoving = true;
+                    distanceSmooth = -1;
                 }
             }
         }

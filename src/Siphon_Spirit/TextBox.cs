@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 using Microsoft.Xna.Framework;
@@ -149,7 +150,7 @@ namespace Siphon_Spirit
 							valueNotMatching = true;
 						}
 						else
-							floatValue = (float)Convert.ToDouble(myText.ToString());
+							floatValue = (float)Convert.ToDouble(myText.ToString(), CultureInfo.InvariantCulture);
 						if(floatValue < min)
 						{
 							floatValue = min;

@@ -54,8 +54,22 @@ namespace Siphon_Spirit.Tests
                 Assert.Contains("creditsPage", body);
                 Assert.Contains("Attempting to load the texture", body);
                 // then the notice shows and waits for the player
-                WaitFor(() => XdoOn("search", "--onlyvisible", "").Split('\n').Any(w => XdoOn("getwindowname", w) == "Siphon Spirit"));
+                WaitFor(Notice);
                 Assert.False(crash.HasExited);
+
+                // with the mail server gone, the crash still ends at the notice
+                crash.Kill(true);
+                crash.WaitForExit();
+                server.Kill();
+                server.WaitForExit();
+                crash = Process.Start(info);
+                WaitFor(() => Windows().Any(g => g.Contains("1024x768")), 240);
+                WaitFor(() =>
+                {
+                    Assert.False(crash.HasExited);
+                    XdoOn("mousemove", "500", "700", "mousedown", "1", "sleep", "0.1", "mouseup", "1", "sleep", "0.5");
+                    return Notice();
+                }, 240);
             }
             finally
             {
@@ -66,6 +80,19 @@ namespace Siphon_Spirit.Tests
                 }
                 screen.Kill();
             }
+        }
+
+        // The geometry of each visible window of the game's name
+        private static string[] Windows()
+        {
+            return XdoOn("search", "--onlyvisible", "").Split('\n')
+                .Where(w => XdoOn("getwindowname", w) == "Siphon Spirit").Select(w => XdoOn("getwindowgeometry", w)).ToArray();
+        }
+
+        // The notice: such a window other than the game's own 1024x768 one
+        private static bool Notice()
+        {
+            return Windows().Any(g => !g.Contains("1024x768"));
         }
 
         private static string XdoOn(params string[] args)

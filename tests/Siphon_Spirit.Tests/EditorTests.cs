@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Siphon_Spirit.Screens;
@@ -110,6 +111,24 @@ namespace Siphon_Spirit.Tests
                 Assert.Empty(Field<List<string>>(Current(), "oscNames"));
                 Assert.True(Field<bool>(Current(), "osc_AddVisible"));
             });
+        }
+
+        [Fact]
+        public void ADecimalBoxReadsItsPointOnAMachineThatWritesAComma()
+        {
+            CultureInfo machine = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                TextBox box = new TextBox(TextBox.BoxType.IsDouble, 0, 0);
+                box.SetMinMax(-100, 100);
+                box.SetText("1.5");
+                Assert.Equal(1.5f, box.FloatValue);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = machine;
+            }
         }
 
         // Opens the editor from the title, plays body, and goes back to the title from the canvas

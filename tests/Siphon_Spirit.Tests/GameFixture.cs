@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
 using Siphon_Spirit;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Siphon_Spirit.Screens;
 using Xunit;
@@ -21,6 +23,7 @@ namespace Siphon_Spirit.Tests
         public static string Saves = Path.Combine(Home, "Documents", "Siphon Spirit", "Saves");
         private Thread thread;
         private static string window;
+        private static ConcurrentQueue<Action> gameThread;
 
         public GameFixture()
         {
@@ -116,6 +119,30 @@ namespace Siphon_Spirit.Tests
         public static Screen Current()
         {
             return Field<List<Screen>>(typeof(ScreenManager), "currentScreen")[0];
+        }
+
+        // Runs an action in the game's own Update, on its thread, and waits for it
+        public static void OnGameThread(Action action)
+        {
+            if (gameThread == null)
+            {
+                gameThread = new ConcurrentQueue<Action>();
+                Game1.Instance.Components.Add(new GameThread());
+            }
+            bool done = false;
+            gameThread.Enqueue(() => { action(); done = true; });
+            WaitFor(() => done);
+        }
+
+        private class GameThread : GameComponent
+        {
+            public GameThread() : base(Game1.Instance) { }
+
+            public override void Update(GameTime gameTime)
+            {
+                while (gameThread.TryDequeue(out Action action))
+                    action();
+            }
         }
     }
 

@@ -208,6 +208,13 @@ namespace Siphon_Spirit.Tests
             Assert.Equal("Level_Song", Field<string>(typeof(Audio), "currentSongName"));
             Title();
 
+            // A second timed volume change of a sound replaces the one still running
+            File.WriteAllLines("Content/cutscenes/twice.xnb", new[] { "sound\tCut_Wind", "soundvol\tCut_Wind\t0.5\t1000", "soundvol\tCut_Wind\t1\t500", "wait\tclick" });
+            Exception error = null;
+            OnGameThread(() => error = Record.Exception(() => new Cutscene("cutscenes/twice", false)));
+            File.Delete("Content/cutscenes/twice.xnb");
+            Assert.Null(error);
+
             // The pause menu's Yes skips it too
             ToMap(false);
             Enter(3);
@@ -325,8 +332,14 @@ namespace Siphon_Spirit.Tests
             // The heart shoots; draining it plays the closing cutscene, then the results
             Hover(820, 270);
             WaitFor(() => Level.cutscene != null);
+            Assert.True(Level.cutscene.EndingCutscene);
             Assert.Equal(Type.Gameplay, ScreenManager.CurrentScreenType);
             WaitScreen(Type.Win);
+
+            // The song stopped at the win plays again when asked for again
+            bool playing = false;
+            OnGameThread(() => { Audio.PlayMusic("Level_Song"); playing = Audio.musicCue.IsPlaying; Audio.StopMusic(); });
+            Assert.True(playing);
             Press(512, 384, Leaving());
             WaitScreen(Type.Map);
             Assert.True(SaveController.GetLevelHighScore(3) > 0);
@@ -526,6 +539,45 @@ namespace Siphon_Spirit.Tests
         }
 
         #region Rules
+        [Fact]
+        public void AnOrbClearedWhileItsParticlesDieHoldsNone()
+        {
+            int left = -1;
+            OnGameThread(() =>
+            {
+                Orb orb = new Orb(Vector2.Zero, OrbType.Loading, 10);
+                orb.RemoveParticle();
+                orb.RemoveParticle();
+                orb.RemoveAllParticles();
+                left = orb.Particles;
+            });
+            Assert.Equal(0, left);
+        }
+
+        [Fact]
+        public void ACutsceneImageTakesAnInstantChangeOverARunningOne()
+        {
+            GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(100));
+            SlideShowItem item = new SlideShowItem();
+            item.StartAlphaChange(1, 1000);
+            item.SetScale(2, 1000);
+            item.StartTravel(500, 0, 1000, 200);
+            item.Update(frame);
+            item.StartAlphaChange(0.25f, 0);
+            item.SetScale(0.5f, 0);
+            item.StartMove(100, 100, 0);
+            item.Update(frame);
+            Assert.Equal((0.25f, 0.5f, new Vector2(100, 100)), (item.alpha, Field<float>(item, "scale"), Field<Vector2>(item, "pos")));
+            Assert.False(item.active);
+
+            // A plain move started during a smooth travel keeps its own steady speed: 192 px/s here
+            item.StartTravel(500, 100, 1000, 500);
+            item.Update(frame);
+            item.StartMove(300, 100, 1000);
+            item.Update(frame);
+            Assert.Equal(127.2f, Field<Vector2>(item, "pos").X, 1);
+        }
+
         // CalculateScore of a level screen with the given play, in a fresh slot 3 (run at the title)
         static void Score(int level, int seconds, int particles)
         {

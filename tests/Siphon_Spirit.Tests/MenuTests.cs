@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -18,7 +17,6 @@ namespace Siphon_Spirit.Tests
     public class MenuTests
     {
         private static readonly string[] defaultOptions = { "1", "1", "False", "1", "False" };
-        private static ConcurrentQueue<Action> gameThread;
 
         public MenuTests(GameFixture game) { }
 
@@ -240,6 +238,19 @@ namespace Siphon_Spirit.Tests
             Thread.Sleep(500);
             Assert.Equal(ScreenManager.ScreenType.Map, ScreenManager.CurrentScreenType);
             Assert.False(ScreenManager.ChangingScreens);
+            // A hidden full-game level shows the hidden icon, its kind read past the prefix
+            string info = GlobalData.allLevelInfo[7];
+            MapObject hidden = null;
+            OnGameThread(() =>
+            {
+                GlobalData.allLevelInfo[7] = info.Replace(",Skeleton,", ",hDemon,");
+                MapScreen screen = new MapScreen();
+                screen.Initialize();
+                hidden = Field<List<MapObject>>(screen, "mapObjects").Single(o => o.number == 7);
+                GlobalData.allLevelInfo[7] = info;
+            });
+            Assert.True(hidden.isDemon && hidden.demoLocked);
+            Assert.Equal("Animations\\MapAndUI\\MapIcons_Hidden", hidden.image);
             Click(850, 50);
             WaitFor(() => Field<int>(map, "map") == 2);
             Click(400, 50);
@@ -379,30 +390,6 @@ namespace Siphon_Spirit.Tests
         private static float SfxCategoryVolume()
         {
             return Field<float[]>(Audio.staticSFXCategory, "_volume")[0];
-        }
-
-        // Runs an action in the game's own Update, on its thread, and waits for it
-        private static void OnGameThread(Action action)
-        {
-            if (gameThread == null)
-            {
-                gameThread = new ConcurrentQueue<Action>();
-                Game1.Instance.Components.Add(new GameThread());
-            }
-            bool done = false;
-            gameThread.Enqueue(() => { action(); done = true; });
-            WaitFor(() => done);
-        }
-
-        private class GameThread : GameComponent
-        {
-            public GameThread() : base(Game1.Instance) { }
-
-            public override void Update(GameTime gameTime)
-            {
-                while (gameThread.TryDequeue(out Action action))
-                    action();
-            }
         }
 
         #endregion

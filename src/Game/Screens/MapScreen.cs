@@ -49,11 +49,17 @@ namespace Siphon_Spirit.Screens
 					string color = values[(int)GlobalData.LevelIndex.Color];
 					
 					mObj.number = objNo;
+					bool hidden = color.ToLower().StartsWith("h");
+					if(hidden)
+						color = color.Substring(1);
 					if(color.ToLower().StartsWith("d"))
 					{
 						mObj.isDemon = true;
 					}
-					mObj.image = "Animations\\MapAndUI\\MapIcons_" + color + "0";
+					if(hidden)
+						mObj.image = "Animations\\MapAndUI\\MapIcons_Hidden";
+					else
+						mObj.image = "Animations\\MapAndUI\\MapIcons_" + color + "0";
 					mObj.unlocked = false;
 					mObj.x = Convert.ToInt32(values[(int)GlobalData.LevelIndex.MapX]);
 					mObj.y = Convert.ToInt32(values[(int)GlobalData.LevelIndex.MapY]);

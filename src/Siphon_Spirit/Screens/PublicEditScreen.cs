@@ -1082,7 +1082,7 @@ namespace Siphon_Spirit.Screens
                 ChangeMode(CreationMode.MirrorShield);
                 return true;
             }
-            else if (Controls.KeyDown(Keys.T))
+            else if (Controls.KeyDown(Keys.Q))
             {
                 ChangeMode(CreationMode.TimeStop);
                 return true;

@@ -79,6 +79,7 @@ namespace Siphon_Spirit
         public static void StopMusic()
         {
             musicCue.Stop(AudioStopOptions.AsAuthored);
+            currentSongName = "";
         }
 
         public static void SilenceDynamicSounds()

@@ -245,6 +245,7 @@ namespace Siphon_Spirit
         public void RemoveAllParticles()
         {
             particles.Clear();
+            dyingParticles = 0;
         }
         
         int GetFurthestParticle()
@@ -719,7 +720,7 @@ namespace Siphon_Spirit
 
         public Vector2 GetParticlePos(int particleNum)
         {
-            if (Particles <= particleNum)
+            if (particles.Count <= particleNum)
             {
                 return center;
             }

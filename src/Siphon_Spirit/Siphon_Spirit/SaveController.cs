@@ -194,10 +194,12 @@ namespace Siphon_Spirit
             string saveFileLocation = SaveLoc(currentSave);
             string tempFileLocation = SaveLocTemp(currentSave);
 
-            Stream stream = new FileStream(tempFileLocation, FileMode.Create);
-            IFormatter formatter = new BinaryFormatter();
-            formatter.Serialize(stream, loadedSave);
-            stream.Close();
+            using (Stream stream = new FileStream(tempFileLocation, FileMode.Create))
+            {
+                IFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, loadedSave);
+                stream.Close();
+            }
 
             if (File.Exists(saveFileLocation))
             {

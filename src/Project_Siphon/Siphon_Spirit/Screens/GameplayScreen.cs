@@ -145,7 +145,7 @@ namespace Siphon_Spirit.Screens
                         Audio.PlayMusic(levelSong);
                     }
                 }
-                if (Controls.InputPause())
+                if (Controls.InputPause() && cutscene != null)
                 { cutscene.PauseToggle(); }
             }
             #endregion
@@ -296,7 +296,11 @@ namespace Siphon_Spirit.Screens
                     Blast current = blasts[i];
                     current.Update();
                     if (isOutOfRange(current))
-                    { current.Inactivate(); }
+                    {
+                        current.Inactivate();
+                        if (current.OutOfParticles())
+                        { blasts.RemoveAt(i); i--; }
+                    }
                     else
                     {
                         if (HitTarget(current))
@@ -929,6 +933,7 @@ namespace Siphon_Spirit.Screens
                                 case ("R"):
                                 case ("R2"):
                                     Spells.Add(ID, new Spell(SpellType.Reveal, new Vector2(xPos, yPos), size, type.Contains('2')));
+                                    Spells[ID].revealStageRemove = revealRemove;
                                     if (input.Count > 7)
                                     {
                                         try
@@ -1423,6 +1428,7 @@ namespace Siphon_Spirit.Screens
                                             case ("R"):
                                             case ("R2"):
                                                 Spells.Add(ID, new Spell(SpellType.Reveal, new Vector2(xPos, yPos), size, type.Contains('2')));
+                                                Spells[ID].revealStageRemove = revealRemove;
                                                 if (input.Count > 7)
                                                 {
                                                     try

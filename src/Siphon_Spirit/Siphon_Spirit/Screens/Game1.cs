@@ -133,7 +133,7 @@ namespace Siphon_Spirit
         {
             // Load in the general content
             spriteBatch = new SpriteBatch(GraphicsDevice);
-            Strings.Culture = System.Globalization.CultureInfo.CurrentCulture;
+            Strings.Culture = System.Globalization.CultureInfo.InstalledUICulture;  // the thread's own culture is invariant (Initialize)
            
             // Load in Level Info
             LoadLevelInfo();

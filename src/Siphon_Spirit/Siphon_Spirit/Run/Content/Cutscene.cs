@@ -58,6 +58,7 @@ namespace Siphon_Spirit
         {
             selections.Add(new Orb(new Vector2(187, 300), OrbType.Selection, 0));
             selections.Add(new Orb(new Vector2(587, 300), OrbType.Selection, 0));
+            endingCutscene = ending;
 
             TextReader fileReader = new StreamReader("Content/" + filename + ".xnb");
             string input = "";
@@ -453,7 +454,7 @@ namespace Siphon_Spirit
                         if (Convert.ToDouble(split[3], CultureInfo.InvariantCulture) == 0)
                             soundEffects[split[1]].SetVariable("sfx_vol", (float)Convert.ToDouble(split[2], CultureInfo.InvariantCulture));
                         else
-                            volumeChanges.Add(split[1], new VolumeChanger((float)Convert.ToDouble(split[2], CultureInfo.InvariantCulture), soundVolumes[split[1]], Convert.ToInt32(split[3]), split[1]));
+                            volumeChanges[split[1]] = new VolumeChanger((float)Convert.ToDouble(split[2], CultureInfo.InvariantCulture), soundVolumes[split[1]], Convert.ToInt32(split[3]), split[1]);  // a later change replaces a running one
                         break;
                     #endregion
                     #region Wait commands
@@ -491,7 +492,7 @@ namespace Siphon_Spirit
             //fade out music
             musicVolChanging = true;
             targetVolume = 0f;
-            volumeChangePerSecond = -Audio.musicCueVol * 1000;
+            volumeChangePerSecond = -Audio.musicCueVol;  // over a second, as the sounds below
 
             //fade out all sounds
             List<string> toRemove = soundEffects.Keys.ToList();

@@ -86,7 +86,7 @@ namespace Siphon_Spirit {
                         if(randomRunning) {
                             if (GlobalData.rand.NextDouble() <= randomRunFrequency) {
                                 float h = TextureManager.Texture(imageKey).texture.Height;
-                                width = TextureManager.Texture(imageKey).texture.Width;
+                                width = TextureManager.Texture(imageKey).texture.Width * scale;
                                 Vector2 runTo; // in bounds random moving
                                 do {
                                     runTo = new Vector2(GlobalData.rand.Next((int)width/2, 1025 - (int)width/2), pos.Y);
@@ -169,7 +169,7 @@ namespace Siphon_Spirit {
                             ChangeAnim(Animation.Idle_R_1);
                         } else if (playerCenter.Y < pos.Y + height / 2 && playerCenter.Y >= pos.Y - height / 2) {
                             ChangeAnim(Animation.Idle_R_2);
-                        } else if (playerCenter.Y < pos.Y - height / 2 && playerCenter.X < pos.X - width/2) {
+                        } else if (playerCenter.Y < pos.Y - height / 2 && playerCenter.X <= pos.X + width/2) {
                             ChangeAnim(Animation.Idle_R_5);
                         }  else if (playerCenter.Y + (playerCenter.X - pos.X) > pos.Y) {
                             ChangeAnim(Animation.Idle_R_3);
