@@ -143,7 +143,7 @@ namespace Siphon_Spirit.Screens
                 case PublicEditScreen.CreationMode.TimeStop:
                     name = "B. Light";
                     details = "A flash of holy light blinds the enemies, stopping them in their tracks.";
-                    shortcut = "T";
+                    shortcut = "Q";
                     imageName = "TimeStop";
                     break;
                 case PublicEditScreen.CreationMode.Conversion:
