@@ -88,7 +88,7 @@ namespace Siphon_Spirit {
 
         public static void SetMouse(int x, int y) {
             if (Game1.Instance.graphics.IsFullScreen && Controls.stylus) {
-                float scale = (float)Game1.Instance.fullWidth / 1024f;
+                float scale = (float)Game1.Instance.fullWidth / GlobalData.ScreenWidth;
                 x = (int)((x - 512) * scale + (Game1.Instance.GraphicsDevice.PresentationParameters.BackBufferWidth / 2));
                 y = (int)((y - 384) * scale + (Game1.Instance.GraphicsDevice.PresentationParameters.BackBufferHeight / 2));
             }
@@ -120,9 +120,9 @@ namespace Siphon_Spirit {
                 currentMousePosition.X = currentMouseState.X;
                 currentMousePosition.Y = currentMouseState.Y;
                 if(Game1.Instance.graphics.IsFullScreen && Controls.stylus && Game1.Instance.IsActive) {
-                    float scale = (float)Game1.Instance.fullWidth / 1024f;
-                    int newX = (int)MathHelper.Clamp((512 + (int)((currentMousePosition.X - (Game1.Instance.GraphicsDevice.PresentationParameters.BackBufferWidth / 2)) / scale)), 0, 1024);
-                    int newY = (int)MathHelper.Clamp((384 + (int)((currentMousePosition.Y - (Game1.Instance.GraphicsDevice.PresentationParameters.BackBufferHeight / 2)) / scale)), 0, 768);
+                    float scale = (float)Game1.Instance.fullWidth / GlobalData.ScreenWidth;
+                    int newX = (int)MathHelper.Clamp((512 + (int)((currentMousePosition.X - (Game1.Instance.GraphicsDevice.PresentationParameters.BackBufferWidth / 2)) / scale)), 0, GlobalData.ScreenWidth);
+                    int newY = (int)MathHelper.Clamp((384 + (int)((currentMousePosition.Y - (Game1.Instance.GraphicsDevice.PresentationParameters.BackBufferHeight / 2)) / scale)), 0, GlobalData.ScreenHeight);
                     currentMousePosition.X = newX;
                     currentMousePosition.Y = newY;
                 }
@@ -138,8 +138,8 @@ namespace Siphon_Spirit {
                             currentMousePosition.X += currentGamePadState.ThumbSticks.Right.X * 75f / 13; //Same here
                             currentMousePosition.Y -= currentGamePadState.ThumbSticks.Left.Y * 75f / 4;
                             currentMousePosition.Y -= currentGamePadState.ThumbSticks.Right.Y * 75f / 13;
-                            currentMousePosition.X = MathHelper.Clamp(currentMousePosition.X, 0, 1024);
-                            currentMousePosition.Y = MathHelper.Clamp(currentMousePosition.Y, 0, 768);
+                            currentMousePosition.X = MathHelper.Clamp(currentMousePosition.X, 0, GlobalData.ScreenWidth);
+                            currentMousePosition.Y = MathHelper.Clamp(currentMousePosition.Y, 0, GlobalData.ScreenHeight);
                         }
                         break;
                     case (ControlTypes.XInput_Triggers):
@@ -150,8 +150,8 @@ namespace Siphon_Spirit {
                             currentMousePosition.Y = previousMousePosition.Y;
                             currentMousePosition.X += CalculateXBoxMovement(currentGamePadState.ThumbSticks.Left.X, currentGamePadState.Triggers.Left, currentGamePadState.Triggers.Right);
                             currentMousePosition.Y -= CalculateXBoxMovement(currentGamePadState.ThumbSticks.Left.Y, currentGamePadState.Triggers.Left, currentGamePadState.Triggers.Right);
-                            currentMousePosition.X = MathHelper.Clamp(currentMousePosition.X, 0, 1024);
-                            currentMousePosition.Y = MathHelper.Clamp(currentMousePosition.Y, 0, 768);
+                            currentMousePosition.X = MathHelper.Clamp(currentMousePosition.X, 0, GlobalData.ScreenWidth);
+                            currentMousePosition.Y = MathHelper.Clamp(currentMousePosition.Y, 0, GlobalData.ScreenHeight);
                         }
                         break;
                     default:

@@ -97,7 +97,7 @@ namespace Siphon_Spirit
 
                 if (skipButtonTimer >= 2000)
                     skipButtonTimer = -1;
-                if (Controls.MouseWithin(skipButtonX, skipButtonY, 1024, 768))
+                if (Controls.MouseWithin(skipButtonX, skipButtonY, skipButtonX + skipButtonW, skipButtonY + skipButtonH))
                 {
                     skipMousedOver = Controls.mouseOverVisible(new Vector2(skipButtonX, skipButtonY), TextureManager.Texture("skipBtn").texture, 20);
                     if (skipMousedOver)

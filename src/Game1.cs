@@ -106,7 +106,7 @@ namespace Siphon_Spirit
             Window.Title = "Siphon Spirit";
             SaveController.Initialize();
 
-            rendertarget = new RenderTarget2D(GraphicsDevice, 1024, 768);
+            rendertarget = new RenderTarget2D(GraphicsDevice, GlobalData.ScreenWidth, GlobalData.ScreenHeight);
 
             debugger = new Debugger();
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
@@ -124,8 +124,8 @@ namespace Siphon_Spirit
             }
             else
             {
-                graphics.PreferredBackBufferWidth = 1024;
-                graphics.PreferredBackBufferHeight = 768;
+                graphics.PreferredBackBufferWidth = GlobalData.ScreenWidth;
+                graphics.PreferredBackBufferHeight = GlobalData.ScreenHeight;
             }
         }
 
@@ -286,7 +286,7 @@ namespace Siphon_Spirit
                 fullY = GraphicsDevice.PresentationParameters.BackBufferHeight / 2 - fullHeight / 2;
                 debugger.SpecialMessage += "\nfullX: " + fullX + ", fullY: " + fullY;
                 debugger.SpecialMessage += "\nStylus is set: " + Controls.stylus;
-                scale = (float)fullWidth / 1024f;
+                scale = (float)fullWidth / GlobalData.ScreenWidth;
                 float scaleX = (float)fullX / 171f;
                 debugger.SpecialMessage += "\nscale: " + scale + ", scaleX: " + scaleX;
                 float rightPos = (GraphicsDevice.PresentationParameters.BackBufferWidth - fullX) / scaleX;
@@ -320,7 +320,7 @@ namespace Siphon_Spirit
                 String screenshotpath = SaveController.ScreenshotLocation() + "Siphon Spirit " + string.Format("{0:yyyy MM dd, hh.mm.ss tt}", DateTime.Now) + ".png";
                 using (Stream stream = new FileStream(screenshotpath, FileMode.OpenOrCreate))
                 {
-                    rendertarget.SaveAsPng(stream, 1024, 768);
+                    rendertarget.SaveAsPng(stream, GlobalData.ScreenWidth, GlobalData.ScreenHeight);
                     screenshotMessage = "Screenshot saved: " + screenshotpath;
                     screenshotTimer = 0;
                 }

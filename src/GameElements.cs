@@ -119,7 +119,7 @@ namespace Siphon_Spirit
             {
                 p.Draw(sb);
             }
-            sb.Draw(TextureManager.Texture("Bomb").texture, center, TextureManager.Texture("Bomb").rectangle, Color.White*alpha, 0f, TextureManager.Texture("Bomb").origin, scale, 0, 0f); //draw bomb!
+            sb.Draw(TextureManager.Texture("Bomb").texture, center, TextureManager.Texture("Bomb").rectangle, Color.White*alpha, 0f, TextureManager.Texture("Bomb").origin, scale, SpriteEffects.None, 0f); //draw bomb!
         }
 
         /// <summary>

@@ -72,7 +72,7 @@ namespace Siphon_Spirit
                         moveTime += elapsed;
                         if (moveTime >= timeToMove)
                         {
-                            velocity = new Vector2(GlobalData.rand.Next(1024 + 1), GlobalData.rand.Next(768 + 1)) - baseCenter;
+                            velocity = new Vector2(GlobalData.rand.Next(GlobalData.ScreenWidth + 1), GlobalData.rand.Next(GlobalData.ScreenHeight + 1)) - baseCenter;
                             velocity.Normalize();
                             velocity *= speed;
                             moveTime = 0;
@@ -94,7 +94,7 @@ namespace Siphon_Spirit
                         }
                         break;
                 }
-                baseCenter = Vector2.Clamp(baseCenter, Vector2.Zero, new Vector2(1024, 768));
+                baseCenter = Vector2.Clamp(baseCenter, Vector2.Zero, new Vector2(GlobalData.ScreenWidth, GlobalData.ScreenHeight));
             }
 
             center = baseCenter;

@@ -360,7 +360,7 @@ namespace Siphon_Spirit
                 }
                 else
                 {
-                    Vector2 newMouse = new Vector2(MathHelper.Clamp(Controls.currentMousePosition.X, 0, 1024), MathHelper.Clamp(Controls.currentMousePosition.Y, 0, 768));
+                    Vector2 newMouse = new Vector2(MathHelper.Clamp(Controls.currentMousePosition.X, 0, GlobalData.ScreenWidth), MathHelper.Clamp(Controls.currentMousePosition.Y, 0, GlobalData.ScreenHeight));
 
                     float dist = Vector2.Distance(center, newMouse);
                     if (dist > playerMaxSpeed)
@@ -416,7 +416,7 @@ namespace Siphon_Spirit
             {
                 if (time >= timeToMove)
                 {
-                    Velocity = new Vector2(GlobalData.rand.Next(1024 + 1), GlobalData.rand.Next(768 + 1)) - center;
+                    Velocity = new Vector2(GlobalData.rand.Next(GlobalData.ScreenWidth + 1), GlobalData.rand.Next(GlobalData.ScreenHeight + 1)) - center;
                     Velocity.Normalize();
                     Velocity = Velocity * speed;
                     time = 0;
@@ -424,11 +424,11 @@ namespace Siphon_Spirit
                 }
 
                 center += (Velocity * GlobalData.SpeedMod);
-                if (center.X <= 0 || center.X >= 1024)
+                if (center.X <= 0 || center.X >= GlobalData.ScreenWidth)
                 {
                     Velocity.X *= -1;
                 }
-                if (center.Y <= 0 || center.Y >= 768)
+                if (center.Y <= 0 || center.Y >= GlobalData.ScreenHeight)
                 {
                     Velocity.Y *= -1;
                 }

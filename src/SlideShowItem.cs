@@ -207,7 +207,7 @@ namespace Siphon_Spirit
             }
             else
             {
-                sb.Draw(TextureManager.Texture(imageKey).texture, pos, TextureManager.Texture(imageKey).rectangle, Color.White * alpha, 0, center, scale, 0, 0);
+                sb.Draw(TextureManager.Texture(imageKey).texture, pos, TextureManager.Texture(imageKey).rectangle, Color.White * alpha, 0, center, scale, SpriteEffects.None, 0);
             }
         }
 
@@ -264,7 +264,7 @@ namespace Siphon_Spirit
         public void Clear()
         {
             imageKey = null;
-            pos = new Vector2(1024, 768);
+            pos = new Vector2(GlobalData.ScreenWidth, GlobalData.ScreenHeight);
             targetPos = pos;
             revealStageRemove = 1000;
             scale = 1;

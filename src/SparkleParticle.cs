@@ -28,7 +28,7 @@ namespace Siphon_Spirit
             if (count > 2)
                 count = 0;
 
-            Texture = 3 + count;
+            Texture = (int)TextureManager.ParticleTexture.Sparkle1 + count;
 
             alpha = 1f;
         }

@@ -80,19 +80,19 @@ namespace Siphon_Spirit.Screens
 			sb.Draw(TextureManager.Texture("buyScreen").texture, Vector2.Zero, Color.White);
 
 			if (websiteHighlighted)
-				sb.Draw(TextureManager.Texture("buyScreen_WebsiteButton_h").texture, new Vector2(425, 357), Color.White);
+				sb.Draw(TextureManager.Texture("buyScreen_WebsiteButton_h").texture, new Vector2(buttonX, websiteY), Color.White);
 			else
-				sb.Draw(TextureManager.Texture("buyScreen_WebsiteButton").texture, new Vector2(425, 357), Color.White);
+				sb.Draw(TextureManager.Texture("buyScreen_WebsiteButton").texture, new Vector2(buttonX, websiteY), Color.White);
 
 			if (fullHighlighted)
-				sb.Draw(TextureManager.Texture("buyScreen_FullVersionButton_h").texture, new Vector2(425, 309), Color.White);
+				sb.Draw(TextureManager.Texture("buyScreen_FullVersionButton_h").texture, new Vector2(buttonX, fullVersionY), Color.White);
 			else
-				sb.Draw(TextureManager.Texture("buyScreen_FullVersionButton").texture, new Vector2(425, 309), Color.White);
+				sb.Draw(TextureManager.Texture("buyScreen_FullVersionButton").texture, new Vector2(buttonX, fullVersionY), Color.White);
 
 			if (exitHighlighted)
-				sb.Draw(TextureManager.Texture("buyScreen_ExitButton_h").texture, new Vector2(425, 405), Color.White);
+				sb.Draw(TextureManager.Texture("buyScreen_ExitButton_h").texture, new Vector2(buttonX, exitY), Color.White);
 			else
-				sb.Draw(TextureManager.Texture("buyScreen_ExitButton").texture, new Vector2(425, 405), Color.White);
+				sb.Draw(TextureManager.Texture("buyScreen_ExitButton").texture, new Vector2(buttonX, exitY), Color.White);
  
 			Controls.mouseArt.Draw (sb);
 		}

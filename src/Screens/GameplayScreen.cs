@@ -103,9 +103,9 @@ namespace Siphon_Spirit.Screens
             selections.Add(new Orb(new Vector2(350, 640), OrbType.Selection, 0));
             selections[9].SetParticleColor(Color.Red);
 
-            blastTextures.Add(6);
-            blastTextures.Add(7);
-            blastTextures.Add(8);
+            blastTextures.Add((int)TextureManager.ParticleTexture.Blast1);
+            blastTextures.Add((int)TextureManager.ParticleTexture.Blast2);
+            blastTextures.Add((int)TextureManager.ParticleTexture.Blast3);
 
             currLevelInfo = GlobalData.GetStringList(GlobalData.allLevelInfo[GlobalData.level], ',');
             TextureManager.GetTexture(TextureManager.ContentManagers.InGameDisplays, currLevelInfo[2]);
@@ -328,7 +328,7 @@ namespace Siphon_Spirit.Screens
                                     List<int> explode = new List<int>();
                                     explode.AddRange(blastTextures);
                                     if (!player.shielded)
-                                    { explode.Add(0); explode.Add(0); }
+                                    { explode.Add((int)TextureManager.ParticleTexture.WhiteParticle); explode.Add((int)TextureManager.ParticleTexture.WhiteParticle); }
                                     explosions.Add(new Explosion(explode, current.EmitterLocation, current.Power * 2, false));
                                     if (!GlobalData.levelLost)
                                     { player.GetHit(current.Power, true); }
@@ -718,7 +718,7 @@ namespace Siphon_Spirit.Screens
                             if (player.GetHit((int)Enemies[e].CurrentSize / 2, true))
                             {
                                 List<int> explode = new List<int>();
-                                explode.Add(0); explode.Add(1); explode.Add(0); explode.Add(1); explode.Add(6); explode.Add(7); explode.Add(8);
+                                explode.Add((int)TextureManager.ParticleTexture.WhiteParticle); explode.Add((int)TextureManager.ParticleTexture.RedParticle); explode.Add((int)TextureManager.ParticleTexture.WhiteParticle); explode.Add((int)TextureManager.ParticleTexture.RedParticle); explode.Add((int)TextureManager.ParticleTexture.Blast1); explode.Add((int)TextureManager.ParticleTexture.Blast2); explode.Add((int)TextureManager.ParticleTexture.Blast3);
                                 miranda.GetHit();
                                 explosions.Add(new Explosion(explode, player.center, (int)Enemies[e].CurrentSize / 2, false));
                             }
@@ -802,7 +802,7 @@ namespace Siphon_Spirit.Screens
                         if (player.GetHit(Bombs[b].CurrentSize / 2, true))
                         {
                             List<int> explode = new List<int>();
-                            explode.Add(0); explode.Add(1); explode.Add(0); explode.Add(1); explode.Add(6); explode.Add(7); explode.Add(8);
+                            explode.Add((int)TextureManager.ParticleTexture.WhiteParticle); explode.Add((int)TextureManager.ParticleTexture.RedParticle); explode.Add((int)TextureManager.ParticleTexture.WhiteParticle); explode.Add((int)TextureManager.ParticleTexture.RedParticle); explode.Add((int)TextureManager.ParticleTexture.Blast1); explode.Add((int)TextureManager.ParticleTexture.Blast2); explode.Add((int)TextureManager.ParticleTexture.Blast3);
                             miranda.GetHit();
                             explosions.Add(new Explosion(explode, player.center, Bombs[b].CurrentSize / 2, false));
                         }
@@ -1873,9 +1873,9 @@ namespace Siphon_Spirit.Screens
                     if (Enemies[e].type != OrbType.FreeEnergy && Vector2.Distance(b.EmitterLocation, Enemies[e].center) < Enemies[e].CurrentSize)
                     {
                         List<int> explode = new List<int>();
-                        explode.Add(6); explode.Add(7); explode.Add(8);
-                        if (Enemies[e].type == OrbType.Heart) { explode.Add(1); explode.Add(1); }
-                        else { explode.Add(2); explode.Add(2); }
+                        explode.Add((int)TextureManager.ParticleTexture.Blast1); explode.Add((int)TextureManager.ParticleTexture.Blast2); explode.Add((int)TextureManager.ParticleTexture.Blast3);
+                        if (Enemies[e].type == OrbType.Heart) { explode.Add((int)TextureManager.ParticleTexture.RedParticle); explode.Add((int)TextureManager.ParticleTexture.RedParticle); }
+                        else { explode.Add((int)TextureManager.ParticleTexture.PurpleParticle); explode.Add((int)TextureManager.ParticleTexture.PurpleParticle); }
                         explosions.Add(new Explosion(explode, b.EmitterLocation, b.Power * 2, false));
                         int currParts = Enemies[e].Particles;
                         Enemies[e].GetHit(b.Power, false);
@@ -2401,11 +2401,11 @@ namespace Siphon_Spirit.Screens
             {
                 return true;
             }
-            if (b.EmitterLocation.X > 1024 && b.Velocity.X > 0)
+            if (b.EmitterLocation.X > GlobalData.ScreenWidth && b.Velocity.X > 0)
             {
                 return true;
             }
-            if (b.EmitterLocation.Y > 768 && b.Velocity.Y > 0)
+            if (b.EmitterLocation.Y > GlobalData.ScreenHeight && b.Velocity.Y > 0)
             {
                 return true;
             }

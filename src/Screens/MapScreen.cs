@@ -181,7 +181,7 @@ namespace Siphon_Spirit.Screens
 			}
 			
 			// Back Button
-			if (Controls.MouseWithin(backButtonX, backButtonY, 251, 766) && Controls.mouseOverVisible(new Vector2(23, 712), TextureManager.Texture("menuBtn").texture, 20))
+			if (Controls.MouseWithin(backButtonX, backButtonY, 251, 766) && Controls.mouseOverVisible(new Vector2(backButtonX, backButtonY), TextureManager.Texture("menuBtn").texture, 20))
 			{
 				Controls.mouseArt.canSelect = true;
 				backButtonHighlighted = true;

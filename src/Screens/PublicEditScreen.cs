@@ -571,7 +571,7 @@ namespace Siphon_Spirit.Screens
         #region creating
         private void CreateObject()
         {
-            if (Controls.currentMousePosition.X < 0 || Controls.currentMousePosition.X > 1024 || Controls.currentMousePosition.Y < 0 || Controls.currentMousePosition.Y > 768)
+            if (Controls.currentMousePosition.X < 0 || Controls.currentMousePosition.X > GlobalData.ScreenWidth || Controls.currentMousePosition.Y < 0 || Controls.currentMousePosition.Y > GlobalData.ScreenHeight)
             {
                 return;
             }

@@ -132,7 +132,7 @@ namespace Siphon_Spirit.Screens
                         return;
                     }
                 }
-                else if (Controls.MouseWithin(0, 151, 1024, 304))
+                else if (Controls.MouseWithin(0, 151, GlobalData.ScreenWidth, 304))
                 {
                     if (SaveController.currentSave == 1 && !eraseFileMode)
                     {
@@ -149,7 +149,7 @@ namespace Siphon_Spirit.Screens
                         SaveController.currentSave = 1;
                     }
                 }
-                else if (Controls.MouseWithin(0, 316, 1024, 469))
+                else if (Controls.MouseWithin(0, 316, GlobalData.ScreenWidth, 469))
                 {
                     if (SaveController.currentSave == 2 && !eraseFileMode)
                     {
@@ -166,7 +166,7 @@ namespace Siphon_Spirit.Screens
                         SaveController.currentSave = 2;
                     }
                 }
-                else if (Controls.MouseWithin(0, 482, 1024, 635))
+                else if (Controls.MouseWithin(0, 482, GlobalData.ScreenWidth, 635))
                 {
                     if (SaveController.currentSave == 3 && !eraseFileMode)
                     {
@@ -374,15 +374,15 @@ namespace Siphon_Spirit.Screens
                     Controls.mouseArt.canSelect = true;
                 }
             }
-            if (Controls.MouseWithin(0, 151, 1024, 304))
+            if (Controls.MouseWithin(0, 151, GlobalData.ScreenWidth, 304))
             {
                 Controls.mouseArt.canSelect = true;
             }
-            else if (Controls.MouseWithin(0, 316, 1024, 469))
+            else if (Controls.MouseWithin(0, 316, GlobalData.ScreenWidth, 469))
             {
                 Controls.mouseArt.canSelect = true;
             }
-            else if (Controls.MouseWithin(0, 482, 1024, 635))
+            else if (Controls.MouseWithin(0, 482, GlobalData.ScreenWidth, 635))
             {
                 Controls.mouseArt.canSelect = true;
             }

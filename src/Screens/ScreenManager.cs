@@ -174,7 +174,7 @@ namespace Siphon_Spirit.Screens
             }
             if ( alpha != 0 )
             {
-                spriteBatch.Draw( blackScreen, Vector2.Zero, null, Color.White * alpha, 0, Vector2.Zero, new Vector2(1024, 768), SpriteEffects.None, 0 );
+                spriteBatch.Draw( blackScreen, Vector2.Zero, null, Color.White * alpha, 0, Vector2.Zero, new Vector2(GlobalData.ScreenWidth, GlobalData.ScreenHeight), SpriteEffects.None, 0 );
             }
             if ( loadingAlpha != 0 )
             {

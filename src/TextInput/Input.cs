@@ -44,12 +44,12 @@ namespace Siphon_Spirit.TextInput
         public void Draw(SpriteBatch sb)
         {
             sb.Draw(TextureManager.Texture(backColor).texture, background, Color.Ivory);
-            sb.DrawString(Game1.font, title, new Vector2(background.X+125, background.Y), Color.Black, 0, Vector2.Zero, 0.45f, 0, 0);
+            sb.DrawString(Game1.font, title, new Vector2(background.X+125, background.Y), Color.Black, 0, Vector2.Zero, 0.45f, SpriteEffects.None, 0);
             foreach (InputGroup g in input)
             {
                 g.Draw(sb);
             }
-            sb.DrawString(Game1.font, "Enter to submit, Escape to quit inputting", new Vector2(background.X + 5, background.Y + (input.Count + 1) * InputGroup.height), Color.Black, 0, Vector2.Zero, 0.35f, 0, 0);
+            sb.DrawString(Game1.font, "Enter to submit, Escape to quit inputting", new Vector2(background.X + 5, background.Y + (input.Count + 1) * InputGroup.height), Color.Black, 0, Vector2.Zero, 0.35f, SpriteEffects.None, 0);
         }
 
         public List<string> GetAnswers()

@@ -109,11 +109,11 @@ namespace Siphon_Spirit.Tests
         static void Enter(int level)
         {
             string[] info = GlobalData.allLevelInfo[level].Split(',');
-            if (info[12] == "2")
+            if (info[(int)GlobalData.LevelIndex.Map] == "2")
             {
                 Press(850, 50, () => Field<int>(Current(), "map") == 2);
             }
-            Press(Convert.ToInt32(info[13]) + 20, Convert.ToInt32(info[14]) + 20, Leaving());
+            Press(Convert.ToInt32(info[(int)GlobalData.LevelIndex.MapX]) + 20, Convert.ToInt32(info[(int)GlobalData.LevelIndex.MapY]) + 20, Leaving());
             WaitScreen(Type.Gameplay);
         }
 

@@ -160,8 +160,8 @@ namespace Siphon_Spirit.Tests
             string shot = Directory.GetFiles(folder)[0];
             WaitFor(() => Field<string>(Game1.Instance, "screenshotMessage") == "Screenshot saved: " + shot);
             byte[] header = File.ReadAllBytes(shot).Take(24).ToArray();
-            Assert.Equal(1024, header[18] << 8 | header[19]);
-            Assert.Equal(768, header[22] << 8 | header[23]);
+            Assert.Equal(GlobalData.ScreenWidth, header[18] << 8 | header[19]);
+            Assert.Equal(GlobalData.ScreenHeight, header[22] << 8 | header[23]);
         }
 
         [Fact]
