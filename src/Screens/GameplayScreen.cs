@@ -118,8 +118,7 @@ namespace Siphon_Spirit.Screens
         }
         public override void Update(GameTime gameTime)
         {
-            Debugger debugger = Game1.debugger;
-            debugger.AddDebugMessage("Mouse State:\t" + Controls.currentMouseState.X + "," + Controls.currentMouseState.Y + "\t\tMouse Position:\t" + Controls.currentMousePosition.ToString() + "\t\tPlayer Position:\t" + player.center.ToString(), Debugger.DebugType.MousePositioning);
+            Game1.debugger.AddDebugMessage("Mouse State:\t" + Controls.currentMouseState.X + "," + Controls.currentMouseState.Y + "\t\tMouse Position:\t" + Controls.currentMousePosition.ToString() + "\t\tPlayer Position:\t" + player.center.ToString(), Debugger.DebugType.MousePositioning);
 
             #region CutsceneUpdate
             if (cutscene != null)
@@ -473,7 +472,7 @@ namespace Siphon_Spirit.Screens
                     {
                         if (player.ShieldWindingDown())
                         {
-                            borderAlpha -= ((float)gameTime.ElapsedGameTime.Milliseconds) / 500.0f;
+                            borderAlpha -= gameTime.ElapsedGameTime.Milliseconds / 500.0f;
                             if (borderAlpha < 0.0f)
                             { borderAlpha = 0.0f; }
                         }
@@ -481,7 +480,7 @@ namespace Siphon_Spirit.Screens
                         {
                             if (borderAlpha < 1.0f)
                             {
-                                borderAlpha += ((float)gameTime.ElapsedGameTime.Milliseconds) / 500.0f; if (borderAlpha > 1.0f) { borderAlpha = 1.0f; }
+                                borderAlpha += gameTime.ElapsedGameTime.Milliseconds / 500.0f; if (borderAlpha > 1.0f) { borderAlpha = 1.0f; }
                             }
                         }
                     }
@@ -736,8 +735,8 @@ namespace Siphon_Spirit.Screens
                     float distance = Vector2.Distance(Spells[s].center, player.center);
                     distance -= Spells[s].CurrentSize;
                     distance -= player.CurrentSize;
-                    Spells[s].isGettingClose = distance <= Math.Max((float)Spells[s].CurrentSize, player.CurrentSize) * 2;
-                    if (Spells[s].isGettingClose && Spells[s].CurrentSize > 0 && !player.shielded && !player.mirrorShielded && Spells[s].futureParticleCount > 0 && distance <= Math.Max((float)Spells[s].CurrentSize, player.CurrentSize) * 1.3f)
+                    Spells[s].isGettingClose = distance <= Math.Max(Spells[s].CurrentSize, player.CurrentSize) * 2;
+                    if (Spells[s].isGettingClose && Spells[s].CurrentSize > 0 && !player.shielded && !player.mirrorShielded && Spells[s].futureParticleCount > 0 && distance <= Math.Max(Spells[s].CurrentSize, player.CurrentSize) * 1.3f)
                     {
                         Spells[s].futureParticleCount--;
                         RotateParticle r = player.RemoveParticle();
@@ -856,14 +855,14 @@ namespace Siphon_Spirit.Screens
                             }
                             break;
                         case ("Art"):
-                            int layers = Convert.ToInt32(input[2]);
+                            int removeStage = Convert.ToInt32(input[2]);
                             int posX = Convert.ToInt32(input[6]);
                             int posY = Convert.ToInt32(input[7]);
-                                float rotateAngle = (float)Convert.ToDouble(input[8]);
+                                float scale = (float)Convert.ToDouble(input[8]);
                                 bool flipHoriz = Convert.ToBoolean(input[9]);
-                                int maxIndex = Convert.ToInt32(input[4]), startIndex = Convert.ToInt32(input[5]);
+                                int frameCount = Convert.ToInt32(input[4]), msPerFrame = Convert.ToInt32(input[5]);
 
-                                paperDolls.Add(ID, new Displays(input[3], new Vector2(posX, posY), rotateAngle, flipHoriz, layers, maxIndex, startIndex));
+                                paperDolls.Add(ID, new Displays(input[3], new Vector2(posX, posY), scale, flipHoriz, removeStage, frameCount, msPerFrame));
                                 for (int i = 8; i < input.Count; i++)
                                 {
                                     if (input[i].StartsWith("Ang"))
@@ -1259,13 +1258,13 @@ namespace Siphon_Spirit.Screens
                             cutsceneClose = input[1];
                             break;
                         case ("Osc"):
-                            float xMin = (float)Convert.ToDouble(input[2]);
-                            float xMax = (float)Convert.ToDouble(input[3]);
-                            int xFreq = Convert.ToInt32(input[4]);
-                            int yFreq = Convert.ToInt32(input[5]);
-                            float xPhase = (float)Convert.ToDouble(input[6]);
-                            float yPhase = (float)Convert.ToDouble(input[7]);
-                            Oscillation oscillation = new Oscillation(xMin, xMax, xFreq, yFreq, xPhase, yPhase);
+                            float speedX = (float)Convert.ToDouble(input[2]);
+                            float speedY = (float)Convert.ToDouble(input[3]);
+                            int sizeX = Convert.ToInt32(input[4]);
+                            int sizeY = Convert.ToInt32(input[5]);
+                            float startX = (float)Convert.ToDouble(input[6]);
+                            float startY = (float)Convert.ToDouble(input[7]);
+                            Oscillation oscillation = new Oscillation(speedX, speedY, sizeX, sizeY, startX, startY);
                             GlobalData.oscillations.Add(input[1], oscillation);
                             break;
                         #endregion
@@ -1329,14 +1328,14 @@ namespace Siphon_Spirit.Screens
                                     { triggers.Add(new Trigger(line, input[input.Count - 1])); }
                                     else
                                     {
-                                        int layers = Convert.ToInt32(input[2]);
+                                        int removeStage = Convert.ToInt32(input[2]);
                                         int posX = Convert.ToInt32(input[6]);
                                         int posY = Convert.ToInt32(input[7]);
-                                        float rotateAngle = (float)Convert.ToDouble(input[8]);
+                                        float scale = (float)Convert.ToDouble(input[8]);
                                         bool flipHoriz = Convert.ToBoolean(input[9]);
-                                        int maxIndex=Convert.ToInt32(input[4]),startIndex=Convert.ToInt32(input[5]);   //images with multiple animation frames must have an image animationStage set beforehand.  This extention means that a background or animation must animate one stage at a time before going to the next is mandatory
+                                        int frameCount=Convert.ToInt32(input[4]),msPerFrame=Convert.ToInt32(input[5]);   //images with multiple animation frames must have an image animationStage set beforehand.  This extention means that a background or animation must animate one stage at a time before going to the next is mandatory
                                         
-                                        paperDolls.Add(ID, new Displays(input[3], new Vector2(posX, posY), rotateAngle, flipHoriz, layers, maxIndex, startIndex));
+                                        paperDolls.Add(ID, new Displays(input[3], new Vector2(posX, posY), scale, flipHoriz, removeStage, frameCount, msPerFrame));
                                         for (int i = 8; i < input.Count; i++)
                                         {
                                             if (input[i].StartsWith("Ang"))
@@ -1626,7 +1625,7 @@ namespace Siphon_Spirit.Screens
                 }
                 catch (Exception e)
                 { Console.WriteLine(e.ToString()); }
-                GlobalData.percentFinishedLoading = (int)(10 + ((float)line_number / (float)length) * 89);
+                GlobalData.percentFinishedLoading = (int)(10 + ((float)line_number / length) * 89);
             }
             player.shieldTimeTotal = Convert.ToInt32(currLevelInfo[11]);
             #endregion
@@ -1750,13 +1749,13 @@ namespace Siphon_Spirit.Screens
                     AnimName = "TimeStopCast";
                     break;
                 case (SpellType.Conversion):
-                    int HeartSize = 350;
-                    if (greater) { HeartSize = 700; }
+                    int conversionRange = 350;
+                    if (greater) { conversionRange = 700; }
                     List<int> Fragments = new List<int>();
                     Fragments.AddRange(Enemies.Keys);
                     foreach (int e in Fragments)
                     {
-                        if (Enemies[e].type != OrbType.FreeEnergy && Vector2.Distance(Enemies[e].center, center) <= HeartSize)
+                        if (Enemies[e].type != OrbType.FreeEnergy && Vector2.Distance(Enemies[e].center, center) <= conversionRange)
                         {
                             Enemies.Add(ID++, new Orb(Enemies[e].center, OrbType.FreeEnergy, Enemies[e].Particles));
                             if (Enemies[e].type == OrbType.Heart)
@@ -1768,7 +1767,7 @@ namespace Siphon_Spirit.Screens
                     Fragments.AddRange(Leeches.Keys);
                     foreach (int l in Fragments)
                     {
-                        if (Vector2.Distance(Leeches[l].center, center) <= HeartSize)
+                        if (Vector2.Distance(Leeches[l].center, center) <= conversionRange)
                         { Leeches[l].Die(); }
                     }
                     soundName = "Lev_Stat_Shield_Cast";
@@ -2000,9 +1999,9 @@ namespace Siphon_Spirit.Screens
         #region DeadObjectMethods
         private void CreateHeartDeathEffect(Vector2 center)
         {
-            Displays d2 = new Displays("Animations\\enemyDie\\enemyDieEffect00", center - new Vector2(215, 205.5f), 1.0f, false, 1000, 29, 33);
-            d2.repeats = false;
-            paperDolls.Add(ID, d2);
+            Displays deathEffect = new Displays("Animations\\enemyDie\\enemyDieEffect00", center - new Vector2(215, 205.5f), 1.0f, false, 1000, 29, 33);
+            deathEffect.repeats = false;
+            paperDolls.Add(ID, deathEffect);
             ID++;
         }
         private void RemoveDeadGameObjects()
