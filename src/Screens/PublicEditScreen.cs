@@ -112,15 +112,15 @@ namespace Siphon_Spirit.Screens
         {
             orbDisplayers = new List<OrbDisplayer>();
             MyScreenType = ScreenManager.ScreenType.PublicEdit;
-            float b = 40;
+            float headerY = 40;
             levelData = new LevelData();
 
-            hOrbsPos = new Vector2(100, b);
-            hLevelInfoPos = new Vector2(250, b);
-            hMovementPos = new Vector2(400, b);
-            hMirandaPos = new Vector2(550, b);
-            hArtPos = new Vector2(700, b);
-            hDisplayPos = new Vector2(850, b);
+            hOrbsPos = new Vector2(100, headerY);
+            hLevelInfoPos = new Vector2(250, headerY);
+            hMovementPos = new Vector2(400, headerY);
+            hMirandaPos = new Vector2(550, headerY);
+            hArtPos = new Vector2(700, headerY);
+            hDisplayPos = new Vector2(850, headerY);
 
             GlobalData.oscillations.Clear();
             oscOrb = new Orb(new Vector2(256 + oscBackgroundOffsetX, 192 + oscBackgroundOffsetY), OrbType.Enemy, 50);
@@ -188,10 +188,10 @@ namespace Siphon_Spirit.Screens
                 CreateObject();
             }
 
-            foreach (Orb htm in orbs.Values)
+            foreach (Orb orb in orbs.Values)
             {
-                htm.Update(gameTime);
-                htm.ReadyToShoot(); // restarts the blast warning as in play
+                orb.Update(gameTime);
+                orb.ReadyToShoot(); // restarts the blast warning as in play
             }
             foreach (Leech l in leeches.Values)
             {
@@ -209,21 +209,21 @@ namespace Siphon_Spirit.Screens
         public void UpdateOrbSelect(GameTime gameTime)
         {
             UpdateTabBackground();
-            bool tmp1 = CheckForChangeModeUpdates();
-            bool tmp2 = Controls.InputConfirm();
+            bool modeChanged = CheckForChangeModeUpdates();
+            bool confirmed = Controls.InputConfirm();
             bool selectionChange = false;
             detailsString = "";
 
             for (int i = 0; i < orbDisplayers.Count;i++ )
             {
-                if (tmp1)
+                if (modeChanged)
                 {
                     orbDisplayers[i].CheckActivity(creationMode);
                 }
                 if (Controls.MouseWithin((int)orbDisplayers[i].BasePosition.X, (int)orbDisplayers[i].BasePosition.Y, (int)orbDisplayers[i].BasePosition.X + 100, (int)orbDisplayers[i].BasePosition.Y + 100))
                 {
                     detailsString = orbDisplayers[i].Details;
-                    if (tmp2 && orbDisplayers[i].MyMode != creationMode)
+                    if (confirmed && orbDisplayers[i].MyMode != creationMode)
                     {
                         creationMode = orbDisplayers[i].MyMode;
                         selectionChange = true;
@@ -465,46 +465,46 @@ namespace Siphon_Spirit.Screens
             switch (mode)
             {
                 case EditMode.orbselect:
-                    int tmp1, tmp2;
-                    tmp1 = 87;
-                    tmp2 = 100;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Player, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.EnemyOrb, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Heart, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Free, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.HealingOrb, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Reveal, tmp1, tmp2, creationMode));
-                    tmp1 = 87;
-                    tmp2 = 300;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.ShieldSpell, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.PurityShield, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.SummonSpirit, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.MirrorShield, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.LeechDestroy, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.TimeStop, tmp1, tmp2, creationMode));
-                    tmp1 = 87;
-                    tmp2 = 500;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Conversion, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.DemonicVoid, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Bomb, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Emitter, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    orbDisplayers.Add(new OrbDisplayer(CreationMode.None, tmp1, tmp2, creationMode));
-                    tmp1 += 150;
-                    textBoxes.Add(new TextBox(TextBox.BoxType.IsInt, tmp1, tmp2+50));
+                    int x, y;
+                    x = 87;
+                    y = 100;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Player, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.EnemyOrb, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Heart, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Free, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.HealingOrb, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Reveal, x, y, creationMode));
+                    x = 87;
+                    y = 300;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.ShieldSpell, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.PurityShield, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.SummonSpirit, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.MirrorShield, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.LeechDestroy, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.TimeStop, x, y, creationMode));
+                    x = 87;
+                    y = 500;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Conversion, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.DemonicVoid, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Bomb, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.Emitter, x, y, creationMode));
+                    x += 150;
+                    orbDisplayers.Add(new OrbDisplayer(CreationMode.None, x, y, creationMode));
+                    x += 150;
+                    textBoxes.Add(new TextBox(TextBox.BoxType.IsInt, x, y+50));
                     textBoxes[0].SetMinMax(1, 1000);
                     textBoxes[0].SetText(createSize.ToString());
                     textBoxes[0].Activate();
@@ -580,58 +580,58 @@ namespace Siphon_Spirit.Screens
                 case CreationMode.EnemyOrb:
                     #region enemy orb
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "PurpleConcentration");
-                    Orb tmp7 = new Orb(Controls.currentMousePosition, OrbType.Enemy, createSize);
+                    Orb enemyOrb = new Orb(Controls.currentMousePosition, OrbType.Enemy, createSize);
                     
 
                         SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                        tmp7.revealStageRemove = 1000;
+                        enemyOrb.revealStageRemove = 1000;
                         revealStarts.Add(index, currReveal);
-                        orbs.Add(index++, tmp7);
+                        orbs.Add(index++, enemyOrb);
                     break;
                     #endregion orb
                 case CreationMode.Player:
                     #region player
 
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "Halo");
-                    Orb tmp6 = new Orb(Controls.currentMousePosition, OrbType.Player, createSize);
+                    Orb player = new Orb(Controls.currentMousePosition, OrbType.Player, createSize);
                         SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                        tmp6.revealStageRemove = 1000;
+                        player.revealStageRemove = 1000;
                         revealStarts.Add(index, currReveal);
-                        orbs.Add(index++, tmp6);
+                        orbs.Add(index++, player);
                     break;
                     #endregion player
                 case CreationMode.Free:
                     #region free
-                    Orb tmp10 = new Orb(Controls.currentMousePosition, OrbType.FreeEnergy, createSize);
+                    Orb freeEnergy = new Orb(Controls.currentMousePosition, OrbType.FreeEnergy, createSize);
                         SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                        tmp10.revealStageRemove = 1000;
-                        tmp10.Speed = 4;
+                        freeEnergy.revealStageRemove = 1000;
+                        freeEnergy.Speed = 4;
                         revealStarts.Add(index, currReveal);
-                        orbs.Add(index++, tmp10);
+                        orbs.Add(index++, freeEnergy);
                     break;
                 #endregion
                 case CreationMode.Heart:
                     #region orb
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "BlastWarning");
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "Heart01");
-                    Orb tmp1 = new Orb(Controls.currentMousePosition, OrbType.Heart, createSize);
+                    Orb heart = new Orb(Controls.currentMousePosition, OrbType.Heart, createSize);
                         SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                        tmp1.revealStageRemove = 1000;
-                        tmp1.TimeToShoot = 3000;
-                        tmp1.blastSpeed = 10;
+                        heart.revealStageRemove = 1000;
+                        heart.TimeToShoot = 3000;
+                        heart.blastSpeed = 10;
                         revealStarts.Add(index, currReveal);
-                        orbs.Add(index++, tmp1);
+                        orbs.Add(index++, heart);
                     break;
                 #endregion orb
                 case CreationMode.HealingOrb:
                 #region healingorb
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "HealingConcentration");
-                    Orb tmp3 = new Orb(Controls.currentMousePosition, OrbType.HealingOrb, createSize);
-                    tmp3.timeToHeal = 5;
+                    Orb healingOrb = new Orb(Controls.currentMousePosition, OrbType.HealingOrb, createSize);
+                    healingOrb.timeToHeal = 5;
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp3.revealStageRemove = 1000;
+                    healingOrb.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    orbs.Add(index++, tmp3);
+                    orbs.Add(index++, healingOrb);
                     break;
 
                 #endregion healingorb
@@ -639,56 +639,56 @@ namespace Siphon_Spirit.Screens
                     #region turret
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "TurretConcentration");
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "BlastWarning");
-                    Orb tmp9 = new Orb(Controls.currentMousePosition, OrbType.Turret, createSize);
+                    Orb turret = new Orb(Controls.currentMousePosition, OrbType.Turret, createSize);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp9.revealStageRemove = 1000;
-                    tmp9.TimeToShoot = 3000;
-                    tmp9.blastSpeed = 8;
+                    turret.revealStageRemove = 1000;
+                    turret.TimeToShoot = 3000;
+                    turret.blastSpeed = 8;
                     revealStarts.Add(index, currReveal);
-                    orbs.Add(index++, tmp9);
+                    orbs.Add(index++, turret);
                     break;
                 #endregion turret
                 case CreationMode.DemonicVoid:
                     #region miasma
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "Leech1");
-                    Leech tmp11 = new Leech("Leech1", Controls.currentMousePosition, createSize, LeechType.Miasma, 0);
+                    Leech demonicVoid = new Leech("Leech1", Controls.currentMousePosition, createSize, LeechType.Miasma, 0);
                     leechArt.Add(index, "Leech1");
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp11.revealStageRemove = 1000;
+                    demonicVoid.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    leeches.Add(index++, tmp11);
+                    leeches.Add(index++, demonicVoid);
                     break;
                 #endregion miasma
                 #region chaser
                 case CreationMode.ChaserVoid:
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "Leech1");
-                    Leech tmp12 = new Leech("Leech1", Controls.currentMousePosition, createSize, LeechType.Chaser, 4);
+                    Leech chaserVoid = new Leech("Leech1", Controls.currentMousePosition, createSize, LeechType.Chaser, 4);
                     leechArt.Add(index, "Leech1");
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp12.revealStageRemove = 1000;
+                    chaserVoid.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    leeches.Add(index++, tmp12);
+                    leeches.Add(index++, chaserVoid);
                     break;
                 #endregion chaser
                 case CreationMode.RandomVoid:
                     #region Random
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "Leech1");
-                    Leech tmp15 = new Leech("Leech1", Controls.currentMousePosition, createSize, LeechType.Random, 4);
+                    Leech randomVoid = new Leech("Leech1", Controls.currentMousePosition, createSize, LeechType.Random, 4);
                     leechArt.Add(index, "Leech1");
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp15.revealStageRemove = 1000;
+                    randomVoid.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    leeches.Add(index++, tmp15);
+                    leeches.Add(index++, randomVoid);
                     break;
                 #endregion Random
                 case CreationMode.Bomb:
                     #region bomb
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "Bomb");
-                    Bomb tmp16 = new Bomb(Controls.currentMousePosition, createSize, 20, new List<int>());
+                    Bomb bomb = new Bomb(Controls.currentMousePosition, createSize, 20, new List<int>());
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp16.revealStageRemove = 1000;
+                    bomb.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    bombs.Add(index++, tmp16);
+                    bombs.Add(index++, bomb);
                     break;
                 #endregion bomb
                 #region emitter
@@ -696,77 +696,77 @@ namespace Siphon_Spirit.Screens
                     
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "EmitterRune");
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "EmitterAura");
-                    EnergyEmitter tmp17 = new EnergyEmitter(3000, 5, createSize, 4, Controls.currentMousePosition);
+                    EnergyEmitter emitter = new EnergyEmitter(3000, 5, createSize, 4, Controls.currentMousePosition);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp17.revealStageRemove = 1000;
+                    emitter.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    emitters.Add(index++, tmp17);
+                    emitters.Add(index++, emitter);
                     break;
                 #endregion emitter
                 #region Lights
                 case CreationMode.ShieldSpell:
                 TextureManager.GetTexture(TextureManager.ContentManagers.General, "Shield");
-                Spell tmp18 = new Spell(SpellType.Shield, Controls.currentMousePosition,createSize ,false);
+                Spell shield = new Spell(SpellType.Shield, Controls.currentMousePosition,createSize ,false);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp18.revealStageRemove = 1000;
+                    shield.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    spells.Add(index++, tmp18);
+                    spells.Add(index++, shield);
                     break;
                 case CreationMode.Reveal:
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "Reveal");
-                    Spell tmp19 = new Spell(SpellType.Reveal, Controls.currentMousePosition, createSize,false);
+                    Spell reveal = new Spell(SpellType.Reveal, Controls.currentMousePosition, createSize,false);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp19.revealStageRemove = 1000;
+                    reveal.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    spells.Add(index++, tmp19);
+                    spells.Add(index++, reveal);
                     break;
                 case CreationMode.PurityShield:
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "ShieldAbsorb");
-                    Spell tmp20 = new Spell(SpellType.ShieldAbsorb, Controls.currentMousePosition, createSize,false);
+                    Spell purityShield = new Spell(SpellType.ShieldAbsorb, Controls.currentMousePosition, createSize,false);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp20.revealStageRemove = 1000;
+                    purityShield.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    spells.Add(index++, tmp20);
+                    spells.Add(index++, purityShield);
                     break;
                 case CreationMode.SummonSpirit:
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "SummonSpirit");
-                    Spell tmp21 = new Spell(SpellType.SummonSpirit, Controls.currentMousePosition, createSize,false);
+                    Spell summonSpirit = new Spell(SpellType.SummonSpirit, Controls.currentMousePosition, createSize,false);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp21.revealStageRemove = 1000;
+                    summonSpirit.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    spells.Add(index++, tmp21);
+                    spells.Add(index++, summonSpirit);
                     break;
                 case CreationMode.MirrorShield:
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "ShieldMirror");
-                    Spell tmp22 = new Spell(SpellType.ShieldMirror, Controls.currentMousePosition, createSize,false);
+                    Spell mirrorShield = new Spell(SpellType.ShieldMirror, Controls.currentMousePosition, createSize,false);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp22.revealStageRemove = 1000;
+                    mirrorShield.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    spells.Add(index++, tmp22);
+                    spells.Add(index++, mirrorShield);
                     break;
                 case CreationMode.LeechDestroy:
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "LeechDestroy");
-                    Spell tmp23 = new Spell(SpellType.LeechDestroy, Controls.currentMousePosition, createSize, false);
+                    Spell leechDestroy = new Spell(SpellType.LeechDestroy, Controls.currentMousePosition, createSize, false);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp23.revealStageRemove = 1000;
+                    leechDestroy.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    spells.Add(index++, tmp23);
+                    spells.Add(index++, leechDestroy);
                     break;
                 case CreationMode.TimeStop:
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "TimeStop");
-                    Spell tmp24 = new Spell(SpellType.TimeStop, Controls.currentMousePosition, createSize, false);
+                    Spell timeStop = new Spell(SpellType.TimeStop, Controls.currentMousePosition, createSize, false);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp24.revealStageRemove = 1000;
+                    timeStop.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    spells.Add(index++, tmp24);
+                    spells.Add(index++, timeStop);
                     break;
                 case CreationMode.Conversion:
                     TextureManager.GetTexture(TextureManager.ContentManagers.General, "Conversion");
-                    Spell tmp25 = new Spell(SpellType.Conversion, Controls.currentMousePosition, createSize, false);
+                    Spell conversion = new Spell(SpellType.Conversion, Controls.currentMousePosition, createSize, false);
                     SetIndex(index, (int)Controls.currentMousePosition.X, (int)Controls.currentMousePosition.Y);
-                    tmp25.revealStageRemove = 1000;
+                    conversion.revealStageRemove = 1000;
                     revealStarts.Add(index, currReveal);
-                    spells.Add(index++, tmp25);
+                    spells.Add(index++, conversion);
                     break;
                  #endregion Lights
                 case CreationMode.Art:
@@ -814,9 +814,9 @@ namespace Siphon_Spirit.Screens
 
         public void DrawEditGameplay(SpriteBatch sb)
         {
-            foreach (Orb htm in orbs.Values)
+            foreach (Orb orb in orbs.Values)
             {
-                htm.Draw(sb);
+                orb.Draw(sb);
             }
             foreach (Leech l in leeches.Values)
             {
