@@ -217,23 +217,23 @@ namespace Siphon_Spirit
             AlphaThing = new RenderTarget2D(GraphicsDevice, texture.Width, texture.Height);
             GraphicsDevice.SetRenderTarget(AlphaThing);
             GraphicsDevice.Clear(Color.Black);
-            BlendState alpha = new BlendState();
-            alpha.ColorWriteChannels = ColorWriteChannels.Red | ColorWriteChannels.Green | ColorWriteChannels.Blue;
-            alpha.AlphaDestinationBlend = Blend.Zero;
-            alpha.ColorDestinationBlend = Blend.Zero;
-            alpha.AlphaSourceBlend = Blend.SourceAlpha;
-            alpha.ColorSourceBlend = Blend.SourceAlpha;
+            BlendState blendColor = new BlendState();
+            blendColor.ColorWriteChannels = ColorWriteChannels.Red | ColorWriteChannels.Green | ColorWriteChannels.Blue;
+            blendColor.AlphaDestinationBlend = Blend.Zero;
+            blendColor.ColorDestinationBlend = Blend.Zero;
+            blendColor.AlphaSourceBlend = Blend.SourceAlpha;
+            blendColor.ColorSourceBlend = Blend.SourceAlpha;
             SpriteBatch temp = new SpriteBatch(GraphicsDevice);
-            temp.Begin(SpriteSortMode.Deferred, alpha);
+            temp.Begin(SpriteSortMode.Deferred, blendColor);
             temp.Draw(texture, texture.Bounds, Color.White);
             temp.End();
-            BlendState colorsNoAlpha = new BlendState();
-            colorsNoAlpha.ColorWriteChannels = ColorWriteChannels.Alpha;
-            colorsNoAlpha.AlphaDestinationBlend = Blend.Zero;
-            colorsNoAlpha.ColorDestinationBlend = Blend.Zero;
-            colorsNoAlpha.AlphaSourceBlend = Blend.One;
-            colorsNoAlpha.ColorSourceBlend = Blend.One;
-            temp.Begin(SpriteSortMode.Deferred, colorsNoAlpha);
+            BlendState blendAlpha = new BlendState();
+            blendAlpha.ColorWriteChannels = ColorWriteChannels.Alpha;
+            blendAlpha.AlphaDestinationBlend = Blend.Zero;
+            blendAlpha.ColorDestinationBlend = Blend.Zero;
+            blendAlpha.AlphaSourceBlend = Blend.One;
+            blendAlpha.ColorSourceBlend = Blend.One;
+            temp.Begin(SpriteSortMode.Deferred, blendAlpha);
             temp.Draw(texture, texture.Bounds, Color.White);
             temp.End();
             GraphicsDevice.SetRenderTarget(null);
@@ -287,7 +287,7 @@ namespace Siphon_Spirit
                 debugger.SpecialMessage += "\nfullX: " + fullX + ", fullY: " + fullY;
                 debugger.SpecialMessage += "\nStylus is set: " + Controls.stylus;
                 scale = (float)fullWidth / GlobalData.ScreenWidth;
-                float scaleX = (float)fullX / 171f;
+                float scaleX = fullX / 171f;
                 debugger.SpecialMessage += "\nscale: " + scale + ", scaleX: " + scaleX;
                 float rightPos = (GraphicsDevice.PresentationParameters.BackBufferWidth - fullX) / scaleX;
                 debugger.SpecialMessage += "\nRightPosh: " + rightPos;
@@ -312,7 +312,7 @@ namespace Siphon_Spirit
             else
                 scale = 1f;
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, brightnessShader, Matrix.CreateScale(scale));
-            spriteBatch.Draw((Texture2D)rendertarget, Vector2.Zero, Color.White);
+            spriteBatch.Draw(rendertarget, Vector2.Zero, Color.White);
             
             base.Draw(gameTime);
             if (takeScreenshot)
@@ -339,8 +339,8 @@ namespace Siphon_Spirit
             GlobalData.allLevelInfo.Clear();
             while ((temp = textReader.ReadLine()) != null)
             {
-                List<string> Strings = GlobalData.GetStringList(temp, ',');
-                int levelord = Convert.ToInt32(Strings[0]);
+                List<string> values = GlobalData.GetStringList(temp, ',');
+                int levelord = Convert.ToInt32(values[0]);
                 GlobalData.allLevelInfo.Add(levelord, temp);
             }
             textReader.Close();
@@ -361,11 +361,11 @@ namespace Siphon_Spirit
         {
             foreach (string name in new string[] { CultureInfo.CurrentCulture.Name, CultureInfo.CurrentCulture.TwoLetterISOLanguageName })
             {
-                var name1 = assetName + '.' + name;
-                string testPath = Path.Combine(Content.RootDirectory, name1 + ".xnb");
+                var localizedAssetName = assetName + '.' + name;
+                string testPath = Path.Combine(Content.RootDirectory, localizedAssetName + ".xnb");
 
                 if (File.Exists(testPath))
-                    return name1;
+                    return localizedAssetName;
             }
 
 
@@ -678,12 +678,12 @@ namespace Siphon_Spirit
         private void LoadGlobalData()
         {
             int total = ImagesToLoad.Count;
-            int i2 = 0;
+            int loaded = 0;
             foreach (string s in ImagesToLoad)
             {
                 TextureManager.GetTexture(TextureManager.ContentManagers.General, s);
-                i2++;
-                GlobalData.percentFinishedLoading = i2 * 100 / total;
+                loaded++;
+                GlobalData.percentFinishedLoading = loaded * 100 / total;
             }
             loadingTextures = false;
         }

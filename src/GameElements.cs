@@ -86,10 +86,10 @@ namespace Siphon_Spirit
 
                 //number of particles should be higher the more full the bomb is
                 int meter = CurrentSize*(explosionTime+1) - timer;
-                int num = (warningTime - meter) / 140 / 2;
+                int particlesToAdd = (warningTime - meter) / 140 / 2;
                 TTL = (int)MathHelper.Clamp((warningTime - meter)/140, 5, 9000);
                 //add particles
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < particlesToAdd; i++)
                 {
                     particles.Add(GenerateNewParticle());
                 }

@@ -102,12 +102,12 @@ namespace Siphon_Spirit {
             timer += milliseconds;
 
             List<string> toRemove = new List<string>();
-            List<string> keysAWant = new List<string>();
+            List<string> deadKeys = new List<string>();
 
             foreach (string key in backSprites.Keys) {
                 backSprites[key].Update(milliseconds, timer, levelJustStarted);
                 if (backSprites[key].IsDead()) {
-                    keysAWant.Add(key);
+                    deadKeys.Add(key);
                     toRemove.Add(key);
                 }
             }
@@ -120,7 +120,7 @@ namespace Siphon_Spirit {
             foreach (string key in frontSprites.Keys) {
                 frontSprites[key].Update(milliseconds, timer, levelJustStarted);
                 if (frontSprites[key].IsDead()) {
-                    keysAWant.Add(key);
+                    deadKeys.Add(key);
                     toRemove.Add(key);
                 }
             }
@@ -133,7 +133,7 @@ namespace Siphon_Spirit {
             foreach (string key in strings.Keys) {
                 strings[key].Update(milliseconds, timer, levelJustStarted);
                 if (strings[key].IsDead()) {
-                    keysAWant.Add(key);
+                    deadKeys.Add(key);
                     toRemove.Add(key);
                 }
             }
@@ -144,21 +144,21 @@ namespace Siphon_Spirit {
             toRemove.Clear();
 
             foreach (string key in backSprites.Keys) {
-                if (backSprites[key].StartKey != null && keysAWant.Contains(backSprites[key].StartKey)) {
+                if (backSprites[key].StartKey != null && deadKeys.Contains(backSprites[key].StartKey)) {
                     backSprites[key].StartKey = null;
                     backSprites[key].Update(milliseconds, timer, levelJustStarted);
                 }
             }
 
             foreach (string key in frontSprites.Keys) {
-                if (frontSprites[key].StartKey != null && keysAWant.Contains(frontSprites[key].StartKey)) {
+                if (frontSprites[key].StartKey != null && deadKeys.Contains(frontSprites[key].StartKey)) {
                     frontSprites[key].StartKey = null;
                     frontSprites[key].Update(milliseconds, timer, levelJustStarted);
                 }
             }
 
             foreach (string key in strings.Keys) {
-                if (strings[key].StartKey != null && keysAWant.Contains(strings[key].StartKey)) {
+                if (strings[key].StartKey != null && deadKeys.Contains(strings[key].StartKey)) {
                     strings[key].StartKey = null;
                     strings[key].Update(milliseconds, timer, levelJustStarted);
                 }
@@ -345,12 +345,12 @@ namespace Siphon_Spirit {
                 if (StartKey == null) {
                     timer += milliseconds;
                     endTrigger.Update(timer);
-                    if (fadingIn.GetValueOrDefault() && fadingIn != null) {
+                    if (fadingIn == true) {
                         if (msToFade <= 0) {
                             alpha = 1;
                         }
                         else {
-                            alpha += ((float)milliseconds / msToFade);
+                            alpha += milliseconds / msToFade;
                         }
                         if (alpha >= 1) {
                             alpha = 1;
@@ -358,12 +358,12 @@ namespace Siphon_Spirit {
                         }
                     }
                     else {
-                        if (!fadingIn.GetValueOrDefault() && fadingIn != null) {
+                        if (fadingIn == false) {
                             if (msToFade <= 0) {
                                 alpha = 0;
                             }
                             else {
-                                alpha -= ((float)milliseconds / msToFade);
+                                alpha -= milliseconds / msToFade;
                             }
                         }
                         else if (endTrigger.ready) {

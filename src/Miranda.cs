@@ -85,7 +85,6 @@ namespace Siphon_Spirit {
                         currAnimCount = 1;
                         if(randomRunning) {
                             if (GlobalData.rand.NextDouble() <= randomRunFrequency) {
-                                float h = TextureManager.Texture(imageKey).texture.Height;
                                 width = TextureManager.Texture(imageKey).texture.Width * scale;
                                 Vector2 runTo; // in bounds random moving
                                 do {

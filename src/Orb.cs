@@ -704,7 +704,7 @@ namespace Siphon_Spirit
 
             if (type == OrbType.Heart || type == OrbType.Turret)
             {
-                float blastSize = size * ((float)time / (float)currTimeToShoot);
+                float blastSize = size * ((float)time / currTimeToShoot);
                 sb.Draw(TextureManager.Texture(blastWarning).texture, center, TextureManager.Texture(blastWarning).rectangle, Color.White * alpha, 0f, TextureManager.Texture(blastWarning).origin, blastSize, SpriteEffects.None, 0);
                 if (blastFlashAlpha > 0f)
                 {

@@ -76,11 +76,11 @@ namespace Siphon_Spirit
             }
         }
 
-        float J, K;
-        public void Draw(SpriteBatch spriteBatch, float j, float k)
+        float centerX, centerY;
+        public void Draw(SpriteBatch spriteBatch, float x, float y)
         {
-            J = j;
-            K = k;
+            centerX = x;
+            centerY = y;
             spriteBatch.Draw(TextureManager.particles[Texture].texture, CreatePosition(), TextureManager.particles[Texture].rectangle, Color * alpha, Angle, TextureManager.particles[Texture].origin, Size, SpriteEffects.None, 0f);
         }
 
@@ -88,7 +88,7 @@ namespace Siphon_Spirit
         {
             setup = true;
 
-            currPosition = new Vector2((float)((Radius * Math.Cos(T)) + J), (float)((Radius * Math.Sin(T)) + K));
+            currPosition = new Vector2((float)((Radius * Math.Cos(T)) + centerX), (float)((Radius * Math.Sin(T)) + centerY));
 
             return currPosition;
         }
@@ -102,13 +102,13 @@ namespace Siphon_Spirit
 
         public void SetXY(Vector2 pos)
         {
-            J = pos.X;
-            K = pos.Y;
+            centerX = pos.X;
+            centerY = pos.Y;
         }
 
         public bool CenterZero()
         {
-            return J == 0 && K == 0;
+            return centerX == 0 && centerY == 0;
         }
     }
 }

@@ -190,9 +190,9 @@ namespace Siphon_Spirit
             sb.DrawString(Game1.font, textToDraw, new Vector2(pos.X, pos.Y + (30 * lineCount)), Color.White * alpha, 0, new Vector2(measure.X / 2, measure.Y / 2), scale, SpriteEffects.None, 0);
         }
 
-        public void SetString(string key)
+        public void SetString(string text)
         {
-            displayText = key;
+            displayText = text;
         }
 
         public void SetScale(float s)

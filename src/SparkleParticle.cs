@@ -11,7 +11,7 @@ namespace Siphon_Spirit
     public class SparkleParticle
     {
         private static int count = -1;
-		private static int playerParticleCount = 0;
+		private static int particleIndex = 0;
 
         private int Texture;
         private Vector2 Position;
@@ -21,8 +21,8 @@ namespace Siphon_Spirit
 
         public SparkleParticle()
         {
-			playerParticleCount = GlobalData.rand.Next(Screens.GameplayScreen.player.Particles);
-			Position = Screens.GameplayScreen.player.GetParticlePos(playerParticleCount);
+			particleIndex = GlobalData.rand.Next(Screens.GameplayScreen.player.Particles);
+			Position = Screens.GameplayScreen.player.GetParticlePos(particleIndex);
 
             count++;
             if (count > 2)

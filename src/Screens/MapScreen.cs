@@ -347,12 +347,12 @@ namespace Siphon_Spirit.Screens
                 }
                 else
                 {
-					string suffix = levelValues[(int)GlobalData.LevelIndex.Color] + "_LargeIcon";
-					if(suffix.StartsWith("h"))
+					string iconName = levelValues[(int)GlobalData.LevelIndex.Color] + "_LargeIcon";
+					if(iconName.StartsWith("h"))
 					{
-						suffix = suffix.Substring(1);
+						iconName = iconName.Substring(1);
 					}
-                    spriteBatch.Draw(TextureManager.Texture(suffix).texture, new Vector2(52, 529), Color.White);
+                    spriteBatch.Draw(TextureManager.Texture(iconName).texture, new Vector2(52, 529), Color.White);
                 }
             }
 		
