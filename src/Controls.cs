@@ -171,7 +171,7 @@ namespace Siphon_Spirit {
         }
         private static float XBoxPowerCurve(float value) {
             float power = 3;
-            return ((float)Math.Pow((double)Math.Abs(value), power)) * Math.Sign(value);
+            return ((float)Math.Pow(Math.Abs(value), power)) * Math.Sign(value);
         }
 
         public static bool mouseOverVisible(Vector2 position, Texture2D image, int minAlphaValue) {

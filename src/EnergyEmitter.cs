@@ -100,7 +100,7 @@ namespace Siphon_Spirit
                 return;
             }
 
-            float percentLeft = (float)releases / (float)releasesTotal;
+            float percentLeft = (float)releases / releasesTotal;
             float percentSpent = 1 - percentLeft;
 
             auraAlphaMax = percentLeft + (percentSpent / 2);

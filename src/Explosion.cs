@@ -73,12 +73,10 @@ namespace Siphon_Spirit
 
         public void Update()
         {
-            int p = power;
-            
             TTL--;
             if (TTL > 0)
             {
-                for (int i = 0; i < p; i++)
+                for (int i = 0; i < power; i++)
                 {
                     particles.Add(GenerateNewParticle());
                 }

@@ -77,7 +77,7 @@ namespace Siphon_Spirit
             }
             if (!GlobalData.paused && ScreenManager.CurrentScreenType == ScreenManager.ScreenType.Gameplay)
             {
-                timer += (int)((float)gameTime.ElapsedGameTime.Milliseconds * GlobalData.SpeedMod);
+                timer += (int)(gameTime.ElapsedGameTime.Milliseconds * GlobalData.SpeedMod);
                 if (timer >= explosionTime)
                 {
                     SizeDown();
@@ -114,7 +114,7 @@ namespace Siphon_Spirit
         /// <param name="sb">The sprite batch to draw it on</param>
         public void Draw(SpriteBatch sb)
         {
-            float scale = (float)radius * 0.0035f; //calculate scale to draw at using a set value
+            float scale = radius * 0.0035f; //calculate scale to draw at using a set value
             foreach(Particle p in particles)
             {
                 p.Draw(sb);
@@ -127,7 +127,7 @@ namespace Siphon_Spirit
         /// </summary>
         private void CalculateRadius()
         {
-            radius = (int)Math.Sqrt((double)(finalSize * 50 / Math.PI));
+            radius = (int)Math.Sqrt(finalSize * 50 / Math.PI);
             if (radius == 0 && finalSize != 0)
             {
                 radius = 1;

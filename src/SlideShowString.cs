@@ -53,7 +53,7 @@ namespace Siphon_Spirit
             if (currentFading)
             {
                 //alphaDouble Lerping doesn't work well with small float
-                alphaDouble += alphaChangePerSecond * ((float)gameTime.ElapsedGameTime.Milliseconds / (float)1000);
+                alphaDouble += alphaChangePerSecond * ((float)gameTime.ElapsedGameTime.Milliseconds / 1000);
                 alpha = alphaDouble;
 
                 if (alphaChangePerSecond < 0)
@@ -107,7 +107,7 @@ namespace Siphon_Spirit
                 bool xStopped = false;
                 bool yStopped = false;
 
-                pos += posChangePerSecond * ((float)gameTime.ElapsedGameTime.Milliseconds / (float)1000);
+                pos += posChangePerSecond * ((float)gameTime.ElapsedGameTime.Milliseconds / 1000);
                 if (posChangePerSecond.X > 0)
                 {
                     if (pos.X >= targetPos.X)
@@ -210,8 +210,8 @@ namespace Siphon_Spirit
             }
 
             posChangePerSecond = new Vector2();
-            posChangePerSecond.X = (float)(x - pos.X) / ((float)milliseconds / (float)1000);
-            posChangePerSecond.Y = (float)(y - pos.Y) / ((float)milliseconds / (float)1000);
+            posChangePerSecond.X = (x - pos.X) / ((float)milliseconds / 1000);
+            posChangePerSecond.Y = (y - pos.Y) / ((float)milliseconds / 1000);
             targetPos = new Vector2(x, y);
             moving = true;
             smoothMoving = false;
@@ -234,12 +234,12 @@ namespace Siphon_Spirit
 
             // target speed
             targetPosChangePerSecond = new Vector2();
-            targetPosChangePerSecond.X = (float)(x - pos.X) / ((float)milliseconds / (float)1000);
-            targetPosChangePerSecond.Y = (float)(y - pos.Y) / ((float)milliseconds / (float)1000);
+            targetPosChangePerSecond.X = (x - pos.X) / ((float)milliseconds / 1000);
+            targetPosChangePerSecond.Y = (y - pos.Y) / ((float)milliseconds / 1000);
 
             // what are the required gains to reach target?
-            smoothGain.X = targetPosChangePerSecond.X / (float)smoothMilliseconds;
-            smoothGain.Y = targetPosChangePerSecond.Y / (float)smoothMilliseconds;
+            smoothGain.X = targetPosChangePerSecond.X / smoothMilliseconds;
+            smoothGain.Y = targetPosChangePerSecond.Y / smoothMilliseconds;
 
             // so we can get incrementally there
             posChangePerSecond = Vector2.Zero;
@@ -315,7 +315,7 @@ namespace Siphon_Spirit
                 return;
             }
 
-            alphaChangePerSecond = (float)(targetAlpha - alpha) / ((float)milliseconds / (float)1000);
+            alphaChangePerSecond = (targetAlpha - alpha) / ((float)milliseconds / 1000);
             this.targetAlpha = targetAlpha;
             alphaDouble = alpha;
             currentFading = true;

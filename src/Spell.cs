@@ -222,7 +222,7 @@ namespace Siphon_Spirit
                         // add alpah
                         if (closeHaloAlpha < 1)
                         {
-                            closeHaloAlpha += (float)(gameTime.ElapsedGameTime.Milliseconds / rate);
+                            closeHaloAlpha += gameTime.ElapsedGameTime.Milliseconds / rate;
                             if (closeHaloAlpha > 1)
                                 closeHaloAlpha = 1;
                         }
@@ -234,7 +234,7 @@ namespace Siphon_Spirit
                         else
                             tooBigForPlayer = false;
 
-                        closeHaloAlpha -= (float)(gameTime.ElapsedGameTime.Milliseconds / rate);
+                        closeHaloAlpha -= gameTime.ElapsedGameTime.Milliseconds / rate;
                         if (closeHaloAlpha < 0)
                             closeHaloAlpha = 0;
                     }

@@ -54,9 +54,9 @@ namespace Siphon_Spirit.Screens
 
             // get tab positions from starting sound and music volumes
             volumeBarStart = center - (volumeBarWidth / 2);
-            soundPos = (int)(Audio.sfxVolume * (float)volumeBarWidth) + center - (volumeBarWidth / 2);
-            musicPos = (int)(Audio.musicVolume * (float)volumeBarWidth) + center - (volumeBarWidth / 2);
-            brightnessPos = (int)(BrightnessPercent() * (float)volumeBarWidth) + center - (volumeBarWidth / 2);
+            soundPos = (int)(Audio.sfxVolume * volumeBarWidth) + center - (volumeBarWidth / 2);
+            musicPos = (int)(Audio.musicVolume * volumeBarWidth) + center - (volumeBarWidth / 2);
+            brightnessPos = (int)(BrightnessPercent() * volumeBarWidth) + center - (volumeBarWidth / 2);
 
             GlobalData.percentFinishedLoading = 100;
             base.Initialize();
@@ -129,7 +129,7 @@ namespace Siphon_Spirit.Screens
                     musicPos = volumeBarStart + volumeBarWidth;
 
                 // set music volume based on new tab position
-                Audio.musicVolume = (float)(musicPos - center + (volumeBarWidth / 2)) / ((float)volumeBarWidth);
+                Audio.musicVolume = (float)(musicPos - center + (volumeBarWidth / 2)) / volumeBarWidth;
                 Audio.SetVolume(Audio.musicVolume);
 
 
@@ -155,7 +155,7 @@ namespace Siphon_Spirit.Screens
                 {
                     soundTabHeld = false;
 
-                    Audio.sfxVolume = (float)(soundPos - center + (volumeBarWidth / 2)) / ((float)volumeBarWidth);
+                    Audio.sfxVolume = (float)(soundPos - center + (volumeBarWidth / 2)) / volumeBarWidth;
                     Audio.staticSFXCategory.SetVolume(Audio.sfxVolume);
                     Audio.sfxSoundBank.GetCue("Menu_Select").Play();
                 }
@@ -180,7 +180,7 @@ namespace Siphon_Spirit.Screens
                 }
 
                 // manipulate brightness value
-                float percentage = (float)(brightnessPos - center + (volumeBarWidth / 2)) / ((float)volumeBarWidth);
+                float percentage = (float)(brightnessPos - center + (volumeBarWidth / 2)) / volumeBarWidth;
 
                 // brightness range is .75 (dark) to 2.5 (bright), 1 being default this works
                 Game1.Instance.brightness = (percentage * (brightnessMax - brightnessMin)) + brightnessMin;

@@ -79,7 +79,7 @@ namespace Siphon_Spirit.Screens
             }
             if ( changingScreens )
             {
-                alpha += (float)gameTime.ElapsedGameTime.Milliseconds / FADE_RATE;
+                alpha += gameTime.ElapsedGameTime.Milliseconds / FADE_RATE;
                 if ( alpha >= 1 )
                 {
                     alpha = 1;
@@ -114,7 +114,7 @@ namespace Siphon_Spirit.Screens
             {
                 if ( loadingAlpha < 1 )
                 {
-                    loadingAlpha += (float)gameTime.ElapsedGameTime.Milliseconds / ( FADE_RATE / 2 );
+                    loadingAlpha += gameTime.ElapsedGameTime.Milliseconds / ( FADE_RATE / 2 );
                     if ( loadingAlpha > 1 )
                     {
                         loadingAlpha = 1;
@@ -139,7 +139,7 @@ namespace Siphon_Spirit.Screens
             {
                 if ( alpha > 0 )
                 {
-                    alpha -= (float)gameTime.ElapsedGameTime.Milliseconds / FADE_RATE;
+                    alpha -= gameTime.ElapsedGameTime.Milliseconds / FADE_RATE;
                     if ( alpha < 0 )
                     {
                         alpha = 0;
@@ -147,7 +147,7 @@ namespace Siphon_Spirit.Screens
                 }
                 if ( loadingAlpha > 0 )
                 {
-                    loadingAlpha -= (float)gameTime.ElapsedGameTime.Milliseconds / ( FADE_RATE / 2 );
+                    loadingAlpha -= gameTime.ElapsedGameTime.Milliseconds / ( FADE_RATE / 2 );
                     if ( loadingAlpha < 0 )
                     {
                         loadingAlpha = 0;
