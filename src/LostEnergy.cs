@@ -2,7 +2,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 namespace Siphon_Spirit{
-    public class LostEnergy    {
+    public class LostEnergy
+    {
         private const float totalDistance = 30f;
 		private const float totalTime = 1700f; // 1.7seconds
 		private const float timeToStartFade = 1000f;

@@ -25,11 +25,11 @@ namespace Siphon_Spirit {
                 MailAddress from = new MailAddress("crashmanager@studio.example");
                 MailAddress to = new MailAddress("crash.reports@studio.example");
                 string subject = "Siphon Spirit Crash Log " + version + " " + status;
-                SmtpClient client = new SmtpClient(Environment.GetEnvironmentVariable("SIPHON_SMTP_HOST") ?? "smtp.gmail.com", 587);  // setting: the mail server host
+                SmtpClient client = new SmtpClient(Environment.GetEnvironmentVariable("SIPHON_SMTP_HOST") ?? "smtp.gmail.com", 587);  // the mail server host can be set in the environment
                 client.EnableSsl = true;
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
                 client.UseDefaultCredentials = false;
-                client.Credentials = new NetworkCredential(from.Address, Environment.GetEnvironmentVariable("SIPHON_SMTP_PASSWORD"));  // setting: the mail account's password
+                client.Credentials = new NetworkCredential(from.Address, Environment.GetEnvironmentVariable("SIPHON_SMTP_PASSWORD"));  // the mail account's password comes from the environment
                 string sent = "Crash data has been sent to Northwind Studio.";
                 try {
                     using (MailMessage message = new MailMessage(from, to) { Subject = subject, Body = version + "\n" + status + "\n" + e.ToString() + "\n\n" + Game1.debugger?.SpecialMessage + "\n\n" + Game1.debugger?.ToString() }) {

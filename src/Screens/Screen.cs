@@ -12,18 +12,25 @@ namespace Siphon_Spirit.Screens
         protected bool mIsPaused;
         public ScreenManager.ScreenType MyScreenType;
         protected int totalLiveTime = 0;
-        public Screen()        {        }
+        public Screen()
+        {
+        }
 
         public bool ReadyToDisplay { get { return mReadyToDisplay; } }
         public bool IsPaused { get { return mIsPaused; } }
 
-        public virtual void Initialize()        {            mReadyToDisplay = true;        }
+        public virtual void Initialize()
+        {
+            mReadyToDisplay = true;
+        }
 
         public virtual void Update(GameTime gameTime)
         {
             totalLiveTime += gameTime.ElapsedGameTime.Milliseconds;
         }
     
-        public virtual void Draw(SpriteBatch spriteBatch)        {        }
+        public virtual void Draw(SpriteBatch spriteBatch)
+        {
+        }
     }
 }
