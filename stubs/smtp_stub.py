@@ -140,14 +140,14 @@ class Server(socketserver.ThreadingTCPServer):
         return path
 
 def main():
-    p = argparse.ArgumentParser(description=__doc__.splitlines()[0])
-    p.add_argument("--host", default="127.0.0.1")
-    p.add_argument("--port", type=int, default=587)
-    p.add_argument("--out", default=".", help="directory for received mail-NNNN.eml files")
-    p.add_argument("--cert-out", help="where to write the self-signed certificate (PEM)")
-    a = p.parse_args()
-    os.makedirs(a.out, exist_ok=True)
-    server = Server((a.host, a.port), a.out, make_cert(a.cert_out))
+    parser = argparse.ArgumentParser(description=__doc__.splitlines()[0])
+    parser.add_argument("--host", default="127.0.0.1")
+    parser.add_argument("--port", type=int, default=587)
+    parser.add_argument("--out", default=".", help="directory for received mail-NNNN.eml files")
+    parser.add_argument("--cert-out", help="where to write the self-signed certificate (PEM)")
+    args = parser.parse_args()
+    os.makedirs(args.out, exist_ok=True)
+    server = Server((args.host, args.port), args.out, make_cert(args.cert_out))
     print("ready %s %d" % server.server_address[:2], flush=True)
     try:
         server.serve_forever()

@@ -10,7 +10,7 @@ using CreationMode = Siphon_Spirit.Screens.PublicEditScreen.CreationMode;
 
 namespace Siphon_Spirit.Tests
 {
-    // The level editor's jobs, played from the title with the mouse and keys; what they made is
+    // The level editor, played from the title with the mouse and keys; what is made is
     // read from the editor screen itself.
     [Collection("Game")]
     public class EditorTests
@@ -165,7 +165,7 @@ namespace Siphon_Spirit.Tests
         {
             foreach (Keys key in keys)
             {
-                string name = key == Keys.Back ? "BackSpace" : key >= Keys.D0 && key <= Keys.D9 ? ((int)(key - Keys.D0)).ToString()
+                string name = key == Keys.Back ? "BackSpace" : key >= Keys.D0 && key <= Keys.D9 ? (key - Keys.D0).ToString()
                     : key >= Keys.A && key <= Keys.Z ? key.ToString().ToLower() : key.ToString();
                 Xdo("keydown", name);
                 WaitFor(() => Controls.KeyDown(key));

@@ -23,7 +23,7 @@ namespace Siphon_Spirit.Tests
         public static string Saves = Path.Combine(Home, "Documents", "Siphon Spirit", "Saves");
         private Thread thread;
         private static string window;
-        private static ConcurrentQueue<Action> gameThread;
+        private static ConcurrentQueue<Action> gameThreadActions;
 
         public GameFixture()
         {
@@ -124,13 +124,13 @@ namespace Siphon_Spirit.Tests
         // Runs an action in the game's own Update, on its thread, and waits for it
         public static void OnGameThread(Action action)
         {
-            if (gameThread == null)
+            if (gameThreadActions == null)
             {
-                gameThread = new ConcurrentQueue<Action>();
+                gameThreadActions = new ConcurrentQueue<Action>();
                 Game1.Instance.Components.Add(new GameThread());
             }
             bool done = false;
-            gameThread.Enqueue(() => { action(); done = true; });
+            gameThreadActions.Enqueue(() => { action(); done = true; });
             WaitFor(() => done);
         }
 
@@ -140,7 +140,7 @@ namespace Siphon_Spirit.Tests
 
             public override void Update(GameTime gameTime)
             {
-                while (gameThread.TryDequeue(out Action action))
+                while (gameThreadActions.TryDequeue(out Action action))
                     action();
             }
         }

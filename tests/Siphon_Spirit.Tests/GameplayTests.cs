@@ -9,11 +9,11 @@ using Microsoft.Xna.Framework;
 using Siphon_Spirit.Screens;
 using Xunit;
 using static Siphon_Spirit.Tests.GameFixture;
-using Type = Siphon_Spirit.Screens.ScreenManager.ScreenType;
+using ScreenType = Siphon_Spirit.Screens.ScreenManager.ScreenType;
 
 namespace Siphon_Spirit.Tests
 {
-    // The level jobs, played in the shipped levels: 2 (world 1, open), 3 (after 2: cutscenes,
+    // Play in the shipped levels: 2 (world 1, open), 3 (after 2: cutscenes,
     // reveal, directions, triggers) and 22 (world 2, after a freed spirit: objects, voids, spells).
     [Collection("Game")]
     public class GameplayTests
@@ -48,7 +48,7 @@ namespace Siphon_Spirit.Tests
         // True once the game leaves the screen it shows now (a fast fade can pass between two looks)
         static Func<bool> Leaving()
         {
-            Type from = ScreenManager.CurrentScreenType;
+            ScreenType from = ScreenManager.CurrentScreenType;
             return () => ScreenManager.ChangingScreens || ScreenManager.CurrentScreenType != from;
         }
         static bool Popup() { return Field<Screen>(typeof(ScreenManager), "popUpScreen") != null; }
@@ -90,18 +90,18 @@ namespace Siphon_Spirit.Tests
             }
             bool won = File.Exists(slot);
             Press(330, 680, Leaving());
-            WaitScreen(Type.SaveFile);
+            WaitScreen(ScreenType.SaveFile);
             Press(500, 390, () => SaveController.currentSave == 2);
             Press(500, 390, Leaving());
-            WaitScreen(Type.Map);
+            WaitScreen(ScreenType.Map);
             if (!won && !fresh)
             {
                 Enter(2);
                 Start();
                 Hover(512, 250);
-                WaitScreen(Type.Win);
+                WaitScreen(ScreenType.Win);
                 Press(512, 384, Leaving());
-                WaitScreen(Type.Map);
+                WaitScreen(ScreenType.Map);
             }
         }
 
@@ -114,7 +114,7 @@ namespace Siphon_Spirit.Tests
                 Press(850, 50, () => Field<int>(Current(), "map") == 2);
             }
             Press(Convert.ToInt32(info[(int)GlobalData.LevelIndex.MapX]) + 20, Convert.ToInt32(info[(int)GlobalData.LevelIndex.MapY]) + 20, Leaving());
-            WaitScreen(Type.Gameplay);
+            WaitScreen(ScreenType.Gameplay);
         }
 
         // Skips the opening cutscene through its pause menu's Yes
@@ -143,10 +143,10 @@ namespace Siphon_Spirit.Tests
                 Thread.Sleep(200);
                 switch (ScreenManager.CurrentScreenType)
                 {
-                    case Type.Intro:
-                        WaitScreen(Type.Intro);
+                    case ScreenType.Intro:
+                        WaitScreen(ScreenType.Intro);
                         return;
-                    case Type.Gameplay:
+                    case ScreenType.Gameplay:
                         if (GlobalData.levelLost) { Press(870, 480, Leaving()); }
                         else if (Level.cutscene != null) { SkipCutscene(); }
                         else
@@ -155,10 +155,10 @@ namespace Siphon_Spirit.Tests
                             Press(500, 437, Leaving());
                         }
                         break;
-                    case Type.Win:
+                    case ScreenType.Win:
                         Press(512, 384, Leaving());
                         break;
-                    case Type.Options:
+                    case ScreenType.Options:
                         Press(824, 675, Leaving());
                         break;
                     default:
@@ -242,10 +242,10 @@ namespace Siphon_Spirit.Tests
             // Onto the heart: its core costs (radius / 2) * 3 particles, then it is drained
             Hover(512, 250);
             WaitFor(() => Level.lostEnergy.Count > 0);
-            WaitScreen(Type.Win);
+            WaitScreen(ScreenType.Win);
             Assert.Equal(76 - 24 + 20, GlobalData.particleScore);
             Press(512, 384, Leaving());
-            WaitScreen(Type.Map);
+            WaitScreen(ScreenType.Map);
             Title();
         }
 
@@ -333,15 +333,15 @@ namespace Siphon_Spirit.Tests
             Hover(820, 270);
             WaitFor(() => Level.cutscene != null);
             Assert.True(Level.cutscene.EndingCutscene);
-            Assert.Equal(Type.Gameplay, ScreenManager.CurrentScreenType);
-            WaitScreen(Type.Win);
+            Assert.Equal(ScreenType.Gameplay, ScreenManager.CurrentScreenType);
+            WaitScreen(ScreenType.Win);
 
             // The song stopped at the win plays again when asked for again
             bool playing = false;
             OnGameThread(() => { Audio.PlayMusic("Level_Song"); playing = Audio.musicCue.IsPlaying; Audio.StopMusic(); });
             Assert.True(playing);
             Press(512, 384, Leaving());
-            WaitScreen(Type.Map);
+            WaitScreen(ScreenType.Map);
             Assert.True(SaveController.GetLevelHighScore(3) > 0);
             Title();
         }
@@ -417,7 +417,7 @@ namespace Siphon_Spirit.Tests
             Assert.Single(Orbs(OrbType.Enemy));
             PauseMenu();
             Press(500, 437, Leaving());
-            WaitScreen(Type.Map);
+            WaitScreen(ScreenType.Map);
             Assert.False(GlobalData.gameplayActive);
             Title();
         }
@@ -458,15 +458,15 @@ namespace Siphon_Spirit.Tests
             Press(600, 200, () => !GlobalData.levelLost);
             lose();
             Press(860, 390, Leaving());
-            WaitScreen(Type.Map);
+            WaitScreen(ScreenType.Map);
             Enter(22);
             lose();
             Press(870, 480, Leaving());
-            WaitScreen(Type.Intro);
+            WaitScreen(ScreenType.Intro);
             Press(500, 640, Leaving());
-            WaitScreen(Type.Options);
+            WaitScreen(ScreenType.Options);
             Press(200, 675, Leaving());
-            WaitScreen(Type.Intro);
+            WaitScreen(ScreenType.Intro);
         }
 
         [Fact]
@@ -476,7 +476,7 @@ namespace Siphon_Spirit.Tests
             Enter(2);
             Start();
             Hover(512, 250);
-            WaitScreen(Type.Win);
+            WaitScreen(ScreenType.Win);
             Assert.True(GlobalData.newHighScore);
             Assert.True(GlobalData.spiritFreed);
             Assert.Equal("Speed_VeryFast", GlobalData.speedArt);
@@ -485,7 +485,7 @@ namespace Siphon_Spirit.Tests
             int score = GlobalData.totalScore;
 
             Press(512, 384, Leaving());
-            WaitScreen(Type.Map);
+            WaitScreen(ScreenType.Map);
             List<MapObject> icons = Field<List<MapObject>>(Current(), "mapObjects");
             Assert.Contains(icons, i => i.number == 2 && i.image.EndsWith("Skeleton2") && i.hasSpirit);
             Assert.Contains(icons, i => i.number == 3 && i.unlocked && i.animating);
@@ -500,11 +500,11 @@ namespace Siphon_Spirit.Tests
             Enter(2);
             Start();
             Hover(512, 250);
-            WaitScreen(Type.Win);
+            WaitScreen(ScreenType.Win);
             Assert.False(Field<bool>(Game1.Instance.Achievements, "active"));
             Assert.Equal(GlobalData.totalScore > score, GlobalData.newHighScore);
             Press(512, 384, Leaving());
-            WaitScreen(Type.Map);
+            WaitScreen(ScreenType.Map);
             Title();
         }
 
@@ -662,7 +662,7 @@ namespace Siphon_Spirit.Tests
             }
 
             // Directions: "Time(0" is ready at once, even with a key; an unknown string is invalid
-            System.Type igd = typeof(Trigger).Assembly.GetType("Siphon_Spirit.IGDTrigger");
+            Type igd = typeof(Trigger).Assembly.GetType("Siphon_Spirit.IGDTrigger");
             Func<string, object> make = s => Activator.CreateInstance(igd, s);
             object zero = make("Time(0/hint");
             igd.GetMethod("ZeroTimeCheck").Invoke(zero, null);

@@ -12,7 +12,7 @@ using static Siphon_Spirit.Tests.GameFixture;
 
 namespace Siphon_Spirit.Tests
 {
-    // The menu jobs, played with the mouse and keys.
+    // The menus, played with the mouse and keys.
     [Collection("Game")]
     public class MenuTests
     {

@@ -4,9 +4,9 @@ using Xunit;
 
 namespace Siphon_Spirit.Tests
 {
-    // The rules the missing types carry, through the code that uses them.
+    // The oscillation's timing and the debug log's bound, checked on their own.
     [Collection("Game")]
-    public class BuildTests
+    public class OscillationAndDebuggerTests
     {
         [Fact]
         public void OscillationMovesOnlyWhileContinuousOrFollowed()
