@@ -40,6 +40,7 @@ namespace Siphon_Spirit.Tests
                 info.Environment["SSL_CERT_FILE"] = work + "/cert.pem";
                 info.Environment["HOME"] = work;
                 info.Environment["DISPLAY"] = display;
+                info.Environment["LP_NUM_THREADS"] = "0";  // llvmpipe draws on the game's thread: a crash mid-frame can't hang its teardown
                 crash = Process.Start(info);
                 // the player opens the credits: the game crashes
                 WaitFor(() =>
@@ -78,7 +79,9 @@ namespace Siphon_Spirit.Tests
                 {
                     crash.Kill(true);
                 }
-                screen.Kill();
+                // SIGTERM, so Xvfb removes its lock and socket
+                Process.Start("kill", screen.Id.ToString()).WaitForExit();
+                screen.WaitForExit();
             }
         }
 
